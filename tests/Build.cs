@@ -1,0 +1,35 @@
+using MidaVex.GdtAnalysis;
+using MidaVex.Geometry;
+
+namespace MidaVex.GenerativeToleranceSchemes.Tests
+{
+    /// <summary>Builds the input a host would hand in: planes, holes and blocks.</summary>
+    internal static class Build
+    {
+        internal static GeoPlane GeoPlane(double x, double y, double z, double i, double j, double k)
+        {
+            GeoPlane p = new GeoPlane();
+            p.XYZIJK(x, y, z, i, j, k);
+            return p;
+        }
+
+        internal static GdtPlane Plane(string name, double x, double y, double z, double i, double j, double k)
+        {
+            GdtPlane p = new GdtPlane { Name = name, NomLength = 10, NomWidth = 10 };
+            p.SetNomPlane(GeoPlane(x, y, z, i, j, k));
+            return p;
+        }
+
+        /// <summary>A hole along z from z = 0 to z = depth.</summary>
+        internal static GdtCylinder Hole(string name, double x, double y, double r, double depth)
+        {
+            GdtCylinder c = new GdtCylinder { Name = name, IsInner = true };
+            GeoCylinder g = new GeoCylinder();
+            g.XYZIJKR(x, y, 0, 0, 0, 1, r);
+            c.SetNomCylinder(g);
+            c.SetNomTop(GeoPlane(x, y, depth, 0, 0, 1));
+            c.SetNomBottom(GeoPlane(x, y, 0, 0, 0, -1));
+            return c;
+        }
+    }
+}
