@@ -206,7 +206,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 									GeoUnitVector n = new GeoUnitVector(t.I, t.J, t.K);
 									GeoPoint center = new GeoPoint(t.X, t.Y, t.Z);
 									//create diameter dimension
-									_ = _basicDimensions.Add(new GdtBasicDimension(torus, null, null, center, n, t.MajorR * 2, GdtBasicDimension.BasicDimensionType.Diameter));
+									_basicDimensions.Add(new GdtBasicDimension(torus, null, null, center, n, t.MajorR * 2, GdtBasicDimension.BasicDimensionType.Diameter));
 									//create base of major diameter
 									GeoUnitVector second = n.PerpVector();
 									// A point on the major circle, offset from the centre by
@@ -215,7 +215,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 									// (tube) diameter 2·MinorR is measured.
 									GeoPoint perp = new GeoPoint(center.X + (second.I * t.MajorR), center.Y + (second.J * t.MajorR), center.Z + (second.K * t.MajorR));
 									//create diameter dimension
-									_ = _basicDimensions.Add(new GdtBasicDimension(torus, null, null, perp, second, t.MinorR * 2, GdtBasicDimension.BasicDimensionType.MinorDiameter));
+									_basicDimensions.Add(new GdtBasicDimension(torus, null, null, perp, second, t.MinorR * 2, GdtBasicDimension.BasicDimensionType.MinorDiameter));
 								}
 							}
 						}
@@ -545,7 +545,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 							GdtFeatureAttributes attr2 = new GdtFeatureAttributes(pfeats[j]);
 							GdtBasicDimension dimension = new GdtBasicDimension(pfeats[j], pfeats[first], attr1.Origin,
 								attr2.Origin, dir1, dim2, GdtBasicDimension.BasicDimensionType.Linear);
-							_ = _basicDimensions.Add(dimension);
+							_basicDimensions.Add(dimension);
 						}
 					}
 					first = i;
@@ -588,7 +588,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 					{
 						double rad = Math.Acos(cosine);
 						GdtBasicDimension dimension = new GdtBasicDimension(feat, prim, attr.Origin, prim_attr.Origin, UnitVector1, rad, GdtBasicDimension.BasicDimensionType.Angle);
-						_ = _basicDimensions.Add(dimension);
+						_basicDimensions.Add(dimension);
 					}
 				}
 				if ((_secs != null) && (_secs.Count >= 1))
@@ -608,7 +608,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 						{
 							double rad = Math.Acos(cosine);
 							GdtBasicDimension dimension = new GdtBasicDimension(feat, sec, attr.Origin, sec_attr.Origin, UnitVector2, rad, GdtBasicDimension.BasicDimensionType.Angle);
-							_ = _basicDimensions.Add(dimension);
+							_basicDimensions.Add(dimension);
 						}
 					}
 				}
@@ -674,14 +674,14 @@ namespace MidaVex.GenerativeToleranceSchemes
 						// radius R.
 						double angl = Math.Acos(leg1.Dot(leg2) / (circle.R * circle.R));
 						GdtBasicDimension dim = new GdtBasicDimension(f2, f1, first_pt, sec_pt, v1vector, angl, GdtBasicDimension.BasicDimensionType.Polar);
-						_ = _basicDimensions.Add(dim);
+						_basicDimensions.Add(dim);
 					}
 					// Set before the recursive call so the circular pattern is dimensioned through
 					// the axis branch for its centre location.
 					_isPolarScheme = true;
 					PrivateCreateBasicDimensions(pattern);
 					GdtBasicDimension dimen = new GdtBasicDimension(pattern, null, null, center, v1vector, circle.R, GdtBasicDimension.BasicDimensionType.Radius);
-					_ = _basicDimensions.Add(dimen);
+					_basicDimensions.Add(dimen);
 				}
 			}
 			else
@@ -894,7 +894,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 			// the offset is lost.
 			double dim = Math.Abs(posvector.Dot(dirvector));
 			GdtBasicDimension dimension = new GdtBasicDimension(feat, from_feat, from_point, pt, direction, dim, GdtBasicDimension.BasicDimensionType.Linear);
-			_ = _basicDimensions.Add(dimension);
+			_basicDimensions.Add(dimension);
 		}
 		private GeoPoint GetFromPoint(GdtFeature feat, GeoUnitVector direction)
 		{
