@@ -769,7 +769,7 @@ else if ( sorted[ii].Feature is GdtExtrude)
 
 // With location by GDT, or when only the extrude is dimensioned, its sub-features are marked
 // controlled so no follow dimension is created for them.
-if ( ! _rules.PlusMinusForLocation || _rules.ExtrudeDimensioningType == GdtExtrudeDimensioningType.OnlyExtrude) 
+if ( ! _rules.PlusMinusForLocation || _rules.ExtrudeDimensioningType == GdtToleranceSchemeRules.DimensionType.Chain) 
 
 {
 

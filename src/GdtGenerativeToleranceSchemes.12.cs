@@ -1,11 +1,7 @@
 using System;
 using System.Web;
-using MidaVex.Application.AssemblyTolAnalysis;
 using MidaVex.GdtAnalysis;
 using MidaVex.Geometry;
-using MidaVex.GraphicsGlobal;
-using MidaVex.Graphics3DUtilities;
-using MidaVex.Graphics3D;
 
 namespace MidaVex.GenerativeToleranceSchemes
 {

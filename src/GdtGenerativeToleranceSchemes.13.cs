@@ -7,9 +7,6 @@ namespace MidaVex.GenerativeToleranceSchemes
 {
     public partial class GdtGenerativeToleranceSchemes
     {
-        private const double cos1 = 0.9998476951563913;
-        private const double cos45 = 0.7071067811865476;
-        private const double cos89 = 0.01745240643728351;
 
         /// <summary>
         /// Adds location dimensions for vf into ret and returns ret. vector is the feature's own
@@ -295,9 +292,9 @@ namespace MidaVex.GenerativeToleranceSchemes
                     }
                     else if (type == GdtFeature.GdtDistanceBetweenOriginType.Plane)
                     {
-                        // The plane's direction V is not compared here. Whether the distance is
-                        // meaningful is left to the ComputeNominal check below.
-                        if (!xSet && Math.Abs(x.Dot(vector)) < cosBig)
+                        // Only a plane whose normal V lies along the direction locates the axis
+                        // in that direction.
+                        if (!xSet && Math.Abs(x.Dot(vector)) < cosBig && Math.Abs(x.Dot(V)) > cos1)
                         {
                             xSet = true;
                             GdtDistanceBetween pm = new GdtDistanceBetween();
@@ -325,7 +322,7 @@ namespace MidaVex.GenerativeToleranceSchemes
                             }
                         }
                         // This is an independent if, so the same plane can also set y.
-                        if (!ySet && Math.Abs(y.Dot(vector)) < cosBig)
+                        if (!ySet && Math.Abs(y.Dot(vector)) < cosBig && Math.Abs(y.Dot(V)) > cos1)
                         {
                             ySet = true;
                             GdtDistanceBetween pm = new GdtDistanceBetween();
@@ -372,6 +369,91 @@ namespace MidaVex.GenerativeToleranceSchemes
                 }
             }
             return ret;
+        }
+
+        /// <summary>
+        /// Adds location dimensions for a point feature vf into ret and returns ret, as
+        /// PlusMinusLocationAxis does for an axis: each datum plane gives the distance along the
+        /// frame direction its normal lies on, each datum axis or point the distances square to it.
+        /// pri, sec and ter may each be null.
+        /// </summary>
+        private GdtAnnotationCollection PlusMinusLocationPoint(GdtAnnotationCollection ret, GdtVerifiedFeature vf, GeoPoint point,
+            GdtAppliedDatumCollection pri, GdtAppliedDatumCollection sec, GdtAppliedDatumCollection ter, bool pattern)
+        {
+            GdtFeature f = vf.Feature;
+            GdtAppliedDatumCollection dats = new GdtAppliedDatumCollection();
+            for (int n = 0; pri != null && n < pri.Count; n++)
+                dats.Add(pri[n]);
+            for (int n = 0; sec != null && n < sec.Count; n++)
+                dats.Add(sec[n]);
+            for (int n = 0; ter != null && n < ter.Count; n++)
+                dats.Add(ter[n]);
+            GeoTransform frt = vf.FeatureReferenceFrame;
+            GeoUnitVector[] axes = { new GeoUnitVector(1, 0, 0).Transform(frt), new GeoUnitVector(0, 1, 0).Transform(frt), new GeoUnitVector(0, 0, 1).Transform(frt) };
+            bool[] set = { vf.XControlled, vf.YControlled, vf.ZControlled };
+            GdtAnnotationCollection[] controls = { vf.XControls, vf.YControls, vf.ZControls };
+            for (int n = 0; (!set[0] || !set[1] || !set[2]) && n < dats.Count; n++)
+            {
+                if (f.Equals(dats[n].Datum.Feature) || !ValidateCompoundSubs(f, dats[n].Datum.Feature))
+                    continue;
+                GeoPoint O = new GeoPoint();
+                GeoUnitVector V = new GeoUnitVector();
+                GdtFeature.GdtDistanceBetweenOriginType type = dats[n].Datum.Feature.DistanceBetweenOriginData(GdtActualNominal.Nominal, O, V);
+                for (int k = 0; k < 3; k++)
+                {
+                    // A plane locates along its normal, a line square to itself, a point every way.
+                    bool fits = type == GdtFeature.GdtDistanceBetweenOriginType.Plane ? Math.Abs(axes[k].Dot(V)) > cos1 :
+                        type == GdtFeature.GdtDistanceBetweenOriginType.Line ? Math.Abs(axes[k].Dot(V)) < cosBig :
+                        type == GdtFeature.GdtDistanceBetweenOriginType.DBO_POINT_POINT;
+                    if (set[k] || !fits)
+                        continue;
+                    set[k] = true;
+                    GdtDistanceBetween pm = new GdtDistanceBetween();
+                    pm.Feature = f;
+                    pm.OriginFeature = dats[n].Datum.Feature;
+                    pm.Dimension = GdtDistanceBetween.GdtDistanceDimension.Linear;
+                    pm.Type = _rules.DistanceBetweenBlockTolerance ? GdtDimensionTolerance.GdtDimensionType.BlockTolerance :
+                        GdtDimensionTolerance.GdtDimensionType.NonBlockTolerance;
+                    pm.BlockToleranceDecimalPlaces = _rules.DistanceBetweenBlockToleranceDecimalPlaces;
+                    pm.NormalTo = true;
+                    pm.Direction = GdtDistanceBetween.GdtDistanceBetweenDirection.PointOnLine;
+                    pm.SetDirectionVector(axes[k]);
+                    pm.MinusTolerance = _rules.DistanceBetweenLower;
+                    pm.PlusTolerance = _rules.DistanceBetweenUpper;
+                    if (pattern || pm.ComputeNominal() > epsilon)
+                    {
+                        ret.Add(pm);
+                        controls[k].Add(pm);
+                    }
+                    else
+                    {
+                        pm.Feature = null;
+                        pm.OriginFeature = null;
+                    }
+                }
+            }
+            vf.XControlled |= vf.XControls.Count > 0;
+            vf.YControlled |= vf.YControls.Count > 0;
+            vf.ZControlled |= vf.ZControls.Count > 0;
+            if (_rules.CreateConstructsForPlusMinus && (!set[0] || !set[1] || !set[2]))
+                PlusMinusLocationIntersectPoint(ret, f, set[0] ? null : axes[0], set[1] ? null : axes[1], set[2] ? null : axes[2], dats, pattern);
+            return ret;
+        }
+
+        /// <summary>
+        /// True when the intersect line still needs a plus/minus location: when either of its
+        /// planes is not yet located along its normal, angles between the planes do not fix it.
+        /// </summary>
+        private bool IsPlusMinusIntersectLineRequired(GdtIntersectLine line)
+        {
+            GdtAppliedFeature[] planes = { line.GetPlaneFeature1(), line.GetPlaneFeature2() };
+            foreach (GdtAppliedFeature plane in planes)
+            {
+                GdtVerifiedFeature pv = plane == null ? null : _spv.SortedFeatures[plane.Feature];
+                if (pv == null || !pv.ZControlled)
+                    return true;
+            }
+            return false;
         }
     }
 }

@@ -7,8 +7,6 @@ namespace MidaVex.GenerativeToleranceSchemes
 {
 	public partial class GdtGenerativeToleranceSchemes
 	{
-		private double cosSmall;
-		private double cosBig;
 
 		private GdtAnnotationCollection PlusMinusLocationPlane(GdtAnnotationCollection ret, GdtVerifiedFeature vf,
 			GeoUnitVector norm, GdtAppliedDatumCollection pri, GdtAppliedDatumCollection sec, GdtAppliedDatumCollection ter, bool pattern,

@@ -524,6 +524,64 @@ namespace MidaVex.GenerativeToleranceSchemes {
 		}
 
 		/// <summary>
+		/// Gives the master datums their own tolerances. The case is chosen by the primary datum
+		/// feature: a plane (cases 1x), a pattern (2x), an axis with a secondary and tertiary (3x)
+		/// or without (5x), a point (71). Within a case the tiers set decide, and a secondary
+		/// that is neither parallel nor square to the primary is only oriented to it.
+		/// </summary>
+		private void AssignMasterDatumTolerances() {
+			_spv.Verify();
+			if (_masterPrimary.Count < 1) {
+				return;
+			}
+			GeoUnitVector	pv		= new GeoUnitVector();
+			GeoUnitVector	sv		= new GeoUnitVector();
+			GeoUnitVector	tv		= new GeoUnitVector();
+			GdtFeature.GdtDistanceBetweenOriginType	pt	= _masterPrimary[0].Datum.Feature.DistanceBetweenOriginData(GdtActualNominal.Nominal, new GeoPoint(), pv);
+			bool			hasSec	= _masterSecondary.Count > 0;
+			bool			hasTer	= _masterTertiary.Count > 0;
+			if (hasSec) {
+				_masterSecondary[0].Datum.Feature.DistanceBetweenOriginData(GdtActualNominal.Nominal, new GeoPoint(), sv);
+			}
+			if (hasTer) {
+				_masterTertiary[0].Datum.Feature.DistanceBetweenOriginData(GdtActualNominal.Nominal, new GeoPoint(), tv);
+			}
+			// A secondary at an angle to the primary is only oriented ("Aa = XYZ" cases).
+			double	ps			= Math.Abs(pv.Dot(sv));
+			bool	angled		= hasSec && sv.Length() > 0 && ps > cos89 && ps < cos1;
+			bool	tertiaryParallel	= hasTer && Math.Abs(pv.Dot(tv)) > cos1;
+			// Tolerances already on the part relate the datum features to one another.
+			bool	hasRelationships	= false;
+			for (int i=0;!hasRelationships && i<_part.Annotations.Count;i++) {
+				hasRelationships = !(_part.Annotations[i] is GdtDatum);
+			}
+			GdtAnnotationCollection	anno	= new GdtAnnotationCollection();
+			if (_masterPrimary[0].Datum.Feature is GdtPattern) {
+				if (!hasSec)		DatumCase21(anno, tertiaryParallel, hasRelationships);
+				else if (!hasTer)	{ if (angled) DatumCase212(anno, tertiaryParallel, hasRelationships); else DatumCase22(anno, tertiaryParallel, hasRelationships); }
+				else if (angled)	DatumCase216(anno, tertiaryParallel, hasRelationships);
+				else				DatumCase25(anno, tertiaryParallel, hasRelationships);
+			}
+			else if (pt == GdtFeature.GdtDistanceBetweenOriginType.Plane) {
+				if (!hasSec)		DatumCase11(anno, tertiaryParallel, hasRelationships);
+				else if (!hasTer)	DatumCase111(anno, tertiaryParallel, hasRelationships);
+				else				DatumCase110(anno, tertiaryParallel, hasRelationships);
+			}
+			else if (pt == GdtFeature.GdtDistanceBetweenOriginType.Line) {
+				if (!hasSec)		DatumCase51(anno, tertiaryParallel, hasRelationships);
+				else if (!hasTer)	DatumCase52(anno, tertiaryParallel, hasRelationships);
+				else if (angled)	DatumCase39(anno, tertiaryParallel, hasRelationships);
+				else				DatumCase32(anno, tertiaryParallel, hasRelationships);
+			}
+			else {
+				DatumCase71(anno, tertiaryParallel, hasRelationships);
+			}
+			for (int i=0;i<anno.Count;i++) {
+				AddAnnotation(anno[i]);
+			}
+		}
+
+		/// <summary>
 		/// The DatumCase methods ignore tertiaryParallel. Several cases currently run the same
 		/// steps.
 		/// </summary>

@@ -332,7 +332,7 @@ private GdtAnnotationCollection CreateSize(GdtVerifiedFeature vf)
       {
         GdtCylinder cyl = subFeatures[i].Feature as GdtCylinder;
         GeoCylinder nom = cyl.GetNomCylinder();
-        GeoCircle nomBottom = cyl.GetNomBottom();
+        GeoPlane nomBottom = cyl.GetNomBottom();
         // For example, with bores of R 3 and 5 and a tiny epsilon, the R 3 cylinder gets the
         // diameter and depth checks and the R 5 cylinder gets the counterbore checks.
         if (nom.R <= minDiameter + epsilon)
@@ -621,6 +621,68 @@ private GdtAnnotationCollection CreateSize(GdtVerifiedFeature vf)
     }
   }
   return null;
+}
+
+/// <summary>
+/// True when the collection already holds a control of that type.
+/// </summary>
+private bool ToleranceTypeExists(GdtAnnotationCollection controls, Type toleranceType)
+{
+  foreach (GdtAnnotation a in controls)
+  {
+    if (a.GetType() == toleranceType)
+      return true;
+  }
+  return false;
+}
+
+/// <summary>
+/// True when the collection already holds a control of that type whose ReferenceFeature is
+/// referenceFeature.
+/// </summary>
+private bool ToleranceTypeExists(GdtAnnotationCollection controls, Type toleranceType, GdtFeature referenceFeature)
+{
+  foreach (GdtAnnotation a in controls)
+  {
+    if (a.GetType() == toleranceType && referenceFeature.Equals(toleranceType.GetProperty("ReferenceFeature").GetValue(a)))
+      return true;
+  }
+  return false;
+}
+
+/// <summary>
+/// Creates the depth of a blind hole, pocket or slot from its bottom, unless it has one already.
+/// Compound holes get their depths with their sizes in CreateSize.
+/// </summary>
+private GdtAnnotationCollection CreateDepth(GdtFeature feature)
+{
+  GdtFeature bottom = null;
+  bool blind = false;
+  if (feature is GdtCylinder)
+    blind = (feature as GdtCylinder).IsBlind;
+  else if (feature is GdtExtrude)
+    bottom = (feature as GdtExtrude).GetBottomFeature();
+  else if (feature is GdtCompoundClosedSlot3D)
+    bottom = (feature as GdtCompoundClosedSlot3D).GetBottomFeature();
+  else if (feature is GdtCompoundNotch)
+    bottom = (feature as GdtCompoundNotch).GetBottomFeature();
+  if (!blind && bottom == null)
+    return null;
+  GdtObjectCollection applied = feature.GetAppliedAnnotations();
+  for (int i = 0; i < applied.Count; i++)
+  {
+    if (applied[i] is GdtDepth && (applied[i] as GdtDepth).Feature == feature)
+      return null;
+  }
+  GdtDepth d = new GdtDepth();
+  d.Feature = feature;
+  d.ReferenceFeature = bottom;
+  d.Type = _rules.DepthBlockTolerance ? GdtDimensionTolerance.GdtDimensionType.BLOCK : GdtDimensionTolerance.GdtDimensionType.PLUS_MINUS;
+  d.BlockToleranceDecimalPlaces = _rules.DepthBlockToleranceDecimalPlaces;
+  d.MinusTolerance = _rules.DepthLower;
+  d.PlusTolerance = _rules.DepthUpper;
+  d.Nominal = 0;
+  return new GdtAnnotationCollection() { d };
 }
 }//class
 }//namespace

@@ -122,7 +122,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 				// Perpendicularity reuses the object whose primary was set earlier. Only the
 				// primary is kept, and secondary and tertiary are emptied because a perpendicular
 				// axis needs only the primary.
-				if ((temp > this.cos1 && PrimaryAxial == false) || (temp < this.cos89 && PrimaryAxial == true))
+				if ((temp > cos1 && PrimaryAxial == false) || (temp < cos89 && PrimaryAxial == true))
 				{
 					GdtPerpendicularity.Tolerance = fosValue;
 					GdtPerpendicularity.ZoneType = GdtOrientation.GdtOrientationZoneType.CylindricalOrSpherical;
@@ -140,7 +140,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 					GdtPerpendicularity.SetTertiaryDatums(new GdtAppliedDatumCollection());
 					return GdtPerpendicularity;
 				}
-				else if ((temp < this.cos89 && PrimaryAxial == false) || (temp > this.cos1 && PrimaryAxial == true))
+				else if ((temp < cos89 && PrimaryAxial == false) || (temp > cos1 && PrimaryAxial == true))
 				{
 					GdtParallelism GdtParallelism = new GdtParallelism();
 					GdtParallelism.SetPrimaryDatums(pri2);
@@ -188,7 +188,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 				GeoCylinder cylinder = ((GdtSimpleCylinder)feat).GetNomCylinder();
 				GeoUnitVector tempCylinder = new GeoUnitVector(cylinder.I, cylinder.J, cylinder.K);
 				double temp = Math.Abs(zz.Dot(tempCylinder));
-				if ((temp > this.cos1 && PrimaryAxial == false) || (temp < this.cos89 && PrimaryAxial == true))
+				if ((temp > cos1 && PrimaryAxial == false) || (temp < cos89 && PrimaryAxial == true))
 				{
 					GdtPerpendicularity.Tolerance = fosValue;
 					GdtPerpendicularity.ZoneType = GdtOrientation.GdtOrientationZoneType.CylindricalOrSpherical;
@@ -201,7 +201,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 					GdtPerpendicularity.SetTertiaryDatums(new GdtAppliedDatumCollection());
 					return GdtPerpendicularity;
 				}
-				else if ((temp < this.cos89 && PrimaryAxial == false) || (temp > this.cos1 && PrimaryAxial == true))
+				else if ((temp < cos89 && PrimaryAxial == false) || (temp > cos1 && PrimaryAxial == true))
 				{
 					GdtParallelism GdtParallelism = new GdtParallelism();
 					GdtParallelism.SetPrimaryDatums(pri2);
@@ -244,7 +244,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 				GeoLine line = ((GdtSimpleLine)feat).GetNomLine();
 				GeoUnitVector tempLine = new GeoUnitVector(line.I, line.J, line.K);
 				double temp = Math.Abs(zz.Dot(tempLine));
-				if ((temp > this.cos1 && PrimaryAxial == false) || (temp < this.cos89 && PrimaryAxial == true))
+				if ((temp > cos1 && PrimaryAxial == false) || (temp < cos89 && PrimaryAxial == true))
 				{
 					GdtPerpendicularity.Tolerance = fosValue;
 					GdtPerpendicularity.ZoneType = GdtOrientation.GdtOrientationZoneType.CylindricalOrSpherical;
@@ -257,7 +257,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 					GdtPerpendicularity.SetTertiaryDatums(new GdtAppliedDatumCollection());
 					return GdtPerpendicularity;
 				}
-				else if ((temp < this.cos89 && PrimaryAxial == false) || (temp > this.cos1 && PrimaryAxial == true))
+				else if ((temp < cos89 && PrimaryAxial == false) || (temp > cos1 && PrimaryAxial == true))
 				{
 					GdtParallelism GdtParallelism = new GdtParallelism();
 					GdtParallelism.SetPrimaryDatums(pri2);
@@ -300,7 +300,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 				GeoPlane plane = ((GdtSimplePlane)feat).GetNomPlane();
 				GeoUnitVector tempPlane = new GeoUnitVector(plane.I, plane.J, plane.K);
 				double temp = Math.Abs(zz.Dot(tempPlane));
-				if ((temp > this.cos1 && PrimaryAxial == false) || (temp < this.cos89 && PrimaryAxial == true))
+				if ((temp > cos1 && PrimaryAxial == false) || (temp < cos89 && PrimaryAxial == true))
 				{
 					GdtParallelism tol = new GdtParallelism();
 					tol.SetPrimaryDatums(pri2);
@@ -330,7 +330,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 					GdtPerpendicularity.SetTertiaryDatums(new GdtAppliedDatumCollection());
 					return tol;
 				}
-				else if ((temp < this.cos89 && PrimaryAxial == false) || (temp > this.cos1 && PrimaryAxial == true))
+				else if ((temp < cos89 && PrimaryAxial == false) || (temp > cos1 && PrimaryAxial == true))
 				{
 					GdtPerpendicularity.Tolerance = nonFosValue;
 					GdtPerpendicularity.Feature = feat;
@@ -390,7 +390,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 				GeoPlane plane = ((GdtSimplePlane)feat).GetNomPlane();
 				GeoUnitVector tempPlane = new GeoUnitVector(plane.I, plane.J, plane.K);
 				double temp = Math.Abs(zz.Dot(tempPlane));
-				if ((temp > this.cos1 && PrimaryAxial == false) || (temp < this.cos89 && PrimaryAxial == true))
+				if ((temp > cos1 && PrimaryAxial == false) || (temp < cos89 && PrimaryAxial == true))
 				{
 					GdtParallelism tol = new GdtParallelism();
 					tol.SetPrimaryDatums(pri2);
@@ -413,7 +413,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 					GdtPerpendicularity.SetTertiaryDatums(new GdtAppliedDatumCollection());
 					return tol;
 				}
-				else if ((temp < this.cos89 && PrimaryAxial == false) || (temp > this.cos1 && PrimaryAxial == true))
+				else if ((temp < cos89 && PrimaryAxial == false) || (temp > cos1 && PrimaryAxial == true))
 				{
 					GdtPerpendicularity.Tolerance = nonFosValue;
 					GdtPerpendicularity.Feature = feat;
@@ -449,7 +449,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 				GeoOpenSlot openSlot = ((GdtOpenSlot)feat).GetNomOpenSlot();
 				GeoUnitVector tempOpenSlot = new GeoUnitVector(openSlot.I, openSlot.J, openSlot.K);
 				double temp = Math.Abs(zz.Dot(tempOpenSlot));
-				if ((temp > this.cos1 && PrimaryAxial == false) || (temp < this.cos89 && PrimaryAxial == true))
+				if ((temp > cos1 && PrimaryAxial == false) || (temp < cos89 && PrimaryAxial == true))
 				{
 					GdtParallelism tol = new GdtParallelism();
 					tol.SetPrimaryDatums(pri2);
@@ -474,7 +474,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 					GdtPerpendicularity.SetTertiaryDatums(new GdtAppliedDatumCollection());
 					return tol;
 				}
-				else if ((temp < this.cos89 && PrimaryAxial == false) || (temp > this.cos1 && PrimaryAxial == true))
+				else if ((temp < cos89 && PrimaryAxial == false) || (temp > cos1 && PrimaryAxial == true))
 				{
 					GdtPerpendicularity.Tolerance = nonFosValue;
 					if ((this.CanHaveMMC(feat) == true) && this._rules.TolFeatureAtMMC && this._rules.ApplySize)
@@ -514,7 +514,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 				GeoOpenSlot cwidth = ((GdtCompoundWidth)feat).GetNomCompoundWidth();
 				GeoUnitVector tempCWidth = new GeoUnitVector(cwidth.I, cwidth.J, cwidth.K);
 				double temp = Math.Abs(zz.Dot(tempCWidth));
-				if ((temp > this.cos1 && PrimaryAxial == false) || (temp < this.cos89 && PrimaryAxial == true))
+				if ((temp > cos1 && PrimaryAxial == false) || (temp < cos89 && PrimaryAxial == true))
 				{
 					GdtParallelism tol = new GdtParallelism();
 					tol.SetPrimaryDatums(pri2);
@@ -537,7 +537,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 					GdtPerpendicularity.SetTertiaryDatums(new GdtAppliedDatumCollection());
 					return tol;
 				}
-				else if ((temp < this.cos89 && PrimaryAxial == false) || (temp > this.cos1 && PrimaryAxial == true))
+				else if ((temp < cos89 && PrimaryAxial == false) || (temp > cos1 && PrimaryAxial == true))
 				{
 					GdtPerpendicularity.Tolerance = nonFosValue;
 					if ((this.CanHaveMMC(feat) == true) && this._rules.TolFeatureAtMMC && this._rules.ApplySize)
@@ -577,7 +577,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 				GeoWedge cwedge = ((GdtCompoundWedge)feat).GetNomCompoundWedge();
 				GeoUnitVector tempCWedge = new GeoUnitVector(cwedge.I, cwedge.J, cwedge.K);
 				double temp = Math.Abs(zz.Dot(tempCWedge));
-				if ((temp > this.cos1 && PrimaryAxial == false) || (temp < this.cos89 && PrimaryAxial == true))
+				if ((temp > cos1 && PrimaryAxial == false) || (temp < cos89 && PrimaryAxial == true))
 				{
 					GdtParallelism tol = new GdtParallelism();
 					tol.SetPrimaryDatums(pri2);
@@ -600,7 +600,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 					GdtPerpendicularity.SetTertiaryDatums(new GdtAppliedDatumCollection());
 					return tol;
 				}
-				else if ((temp < this.cos89 && PrimaryAxial == false) || (temp > this.cos1 && PrimaryAxial == true))
+				else if ((temp < cos89 && PrimaryAxial == false) || (temp > cos1 && PrimaryAxial == true))
 				{
 					GdtPerpendicularity.Tolerance = nonFosValue;
 					if ((this.CanHaveMMC(feat) == true) && this._rules.TolFeatureAtMMC && this._rules.ApplySize)
@@ -643,7 +643,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 				// longitude, not by the normal itself.
 				GeoUnitVector zzPerpendicular = tempSimpleNotch.Cross(new GeoUnitVector(simpleNotch.LongitudeI, simpleNotch.LongitudeJ, simpleNotch.LongitudeK));
 				double temp = Math.Abs(zz.Dot(zzPerpendicular));
-				if ((temp > this.cos1 && PrimaryAxial == false) || (temp < this.cos89 && PrimaryAxial == true))
+				if ((temp > cos1 && PrimaryAxial == false) || (temp < cos89 && PrimaryAxial == true))
 				{
 					GdtParallelism tol = new GdtParallelism();
 					tol.SetPrimaryDatums(pri2);
@@ -666,7 +666,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 					GdtPerpendicularity.SetTertiaryDatums(new GdtAppliedDatumCollection());
 					return tol;
 				}
-				else if ((temp < this.cos89 && PrimaryAxial == false) || (temp > this.cos1 && PrimaryAxial == true))
+				else if ((temp < cos89 && PrimaryAxial == false) || (temp > cos1 && PrimaryAxial == true))
 				{
 					GdtPerpendicularity.Tolerance = nonFosValue;
 					if ((this.CanHaveMMC(feat) == true) && this._rules.TolFeatureAtMMC && this._rules.ApplySize)
@@ -727,7 +727,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 					GeoCylinder cylinder = smallestCylinder.GetNomCylinder();
 					GeoUnitVector tempCylinder = new GeoUnitVector(cylinder.I, cylinder.J, cylinder.K);
 					double temp = Math.Abs(zz.Dot(tempCylinder));
-					if ((temp > this.cos1 && PrimaryAxial == false) || (temp < this.cos89 && PrimaryAxial == true))
+					if ((temp > cos1 && PrimaryAxial == false) || (temp < cos89 && PrimaryAxial == true))
 					{
 						GdtPerpendicularity.Tolerance = fosValue;
 						GdtPerpendicularity.ZoneType = GdtOrientation.GdtOrientationZoneType.CylindricalOrSpherical;
@@ -742,7 +742,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 						GdtPerpendicularity.SetTertiaryDatums(new GdtAppliedDatumCollection());
 						return GdtPerpendicularity;
 					}
-					else if ((temp < this.cos89 && PrimaryAxial == false) || (temp > this.cos1 && PrimaryAxial == true))
+					else if ((temp < cos89 && PrimaryAxial == false) || (temp > cos1 && PrimaryAxial == true))
 					{
 						GdtParallelism GdtParallelism = new GdtParallelism();
 						GdtParallelism.SetPrimaryDatums(pri2);

@@ -1328,9 +1328,9 @@ namespace MidaVex.GenerativeToleranceSchemes
             {
                 if (Rules.PlusMinusForLocation)
                 {
-                    // Under plus/minus, only the Simple extrude method produces chain dimensions.
+                    // Under plus/minus, only the Chain extrude method produces chain dimensions.
                     // Any other method falls through to the final release and returns null.
-                    if (Rules.ExtrudeDimensioningType == GdtRules.ExtrudeDimensioningMethod.Simple)
+                    if (Rules.ExtrudeDimensioningType == GdtToleranceSchemeRules.DimensionType.Chain)
                     {
                         gdtPosition.SetPrimaryDatums(new GdtAppliedDatumCollection());
                         gdtPosition.SetSecondaryDatums(new GdtAppliedDatumCollection());
@@ -1653,7 +1653,7 @@ namespace MidaVex.GenerativeToleranceSchemes
                         GdtPart.ReleaseGdtObject(gdtPosition);
                         return fc;
                     }
-                    else if (found && other != null && Rules.PlusMinusForLocation && Rules.PatternDimensioningType == GdtRules.PatternDimType.CompositeDim)
+                    else if (found && other != null && Rules.PlusMinusForLocation && Rules.PatternDimensioningType == GdtToleranceSchemeRules.DimensionType.Chain)
                     {
                         // With composite dimensioning, a dedicated builder produces all the
                         // distances from the representative member and the pattern.
