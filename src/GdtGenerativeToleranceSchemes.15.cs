@@ -524,10 +524,11 @@ namespace MidaVex.GenerativeToleranceSchemes {
 		}
 
 		/// <summary>
-		/// Gives the master datums their own tolerances. The case is chosen by the primary datum
-		/// feature: a plane (cases 1x), a pattern (2x), an axis with a secondary and tertiary (3x)
-		/// or without (5x), a point (71). Within a case the tiers set decide, and a secondary
-		/// that is neither parallel nor square to the primary is only oriented to it.
+		/// Gives the master datums their own tolerances. The case family follows the primary datum
+		/// feature: a plane (1x), a pattern (2x), an axis (5x with a secondary only, 3x with a
+		/// tertiary too), a point (71). The tiers set pick the case within the family, and a
+		/// secondary that the primary can only orient (at an angle to it, or an axis square to a
+		/// plane primary, or a plane square to an axis primary) takes an orientation case.
 		/// </summary>
 		private void AssignMasterDatumTolerances() {
 			_spv.Verify();
@@ -538,17 +539,17 @@ namespace MidaVex.GenerativeToleranceSchemes {
 			GeoUnitVector	sv		= new GeoUnitVector();
 			GeoUnitVector	tv		= new GeoUnitVector();
 			GdtFeature.GdtDistanceBetweenOriginType	pt	= _masterPrimary[0].Datum.Feature.DistanceBetweenOriginData(GdtActualNominal.Nominal, new GeoPoint(), pv);
+			GdtFeature.GdtDistanceBetweenOriginType	st	= pt;
 			bool			hasSec	= _masterSecondary.Count > 0;
 			bool			hasTer	= _masterTertiary.Count > 0;
 			if (hasSec) {
-				_masterSecondary[0].Datum.Feature.DistanceBetweenOriginData(GdtActualNominal.Nominal, new GeoPoint(), sv);
+				st = _masterSecondary[0].Datum.Feature.DistanceBetweenOriginData(GdtActualNominal.Nominal, new GeoPoint(), sv);
 			}
 			if (hasTer) {
 				_masterTertiary[0].Datum.Feature.DistanceBetweenOriginData(GdtActualNominal.Nominal, new GeoPoint(), tv);
 			}
-			// A secondary at an angle to the primary is only oriented ("Aa = XYZ" cases).
 			double	ps			= Math.Abs(pv.Dot(sv));
-			bool	angled		= hasSec && sv.Length() > 0 && ps > cos89 && ps < cos1;
+			bool	orient		= hasSec && sv.Length() > 0 && ((ps > cos89 && ps < cos1) || (ps >= cos1 && st != pt));
 			bool	tertiaryParallel	= hasTer && Math.Abs(pv.Dot(tv)) > cos1;
 			// Tolerances already on the part relate the datum features to one another.
 			bool	hasRelationships	= false;
@@ -558,19 +559,20 @@ namespace MidaVex.GenerativeToleranceSchemes {
 			GdtAnnotationCollection	anno	= new GdtAnnotationCollection();
 			if (_masterPrimary[0].Datum.Feature is GdtPattern) {
 				if (!hasSec)		DatumCase21(anno, tertiaryParallel, hasRelationships);
-				else if (!hasTer)	{ if (angled) DatumCase212(anno, tertiaryParallel, hasRelationships); else DatumCase22(anno, tertiaryParallel, hasRelationships); }
-				else if (angled)	DatumCase216(anno, tertiaryParallel, hasRelationships);
+				else if (!hasTer)	{ if (orient) DatumCase212(anno, tertiaryParallel, hasRelationships); else DatumCase22(anno, tertiaryParallel, hasRelationships); }
+				else if (orient)	DatumCase216(anno, tertiaryParallel, hasRelationships);
 				else				DatumCase25(anno, tertiaryParallel, hasRelationships);
 			}
 			else if (pt == GdtFeature.GdtDistanceBetweenOriginType.Plane) {
 				if (!hasSec)		DatumCase11(anno, tertiaryParallel, hasRelationships);
+				else if (orient)	{ if (hasTer) DatumCase216(anno, tertiaryParallel, hasRelationships); else DatumCase212(anno, tertiaryParallel, hasRelationships); }
 				else if (!hasTer)	DatumCase111(anno, tertiaryParallel, hasRelationships);
 				else				DatumCase110(anno, tertiaryParallel, hasRelationships);
 			}
 			else if (pt == GdtFeature.GdtDistanceBetweenOriginType.Line) {
 				if (!hasSec)		DatumCase51(anno, tertiaryParallel, hasRelationships);
-				else if (!hasTer)	DatumCase52(anno, tertiaryParallel, hasRelationships);
-				else if (angled)	DatumCase39(anno, tertiaryParallel, hasRelationships);
+				else if (!hasTer)	{ if (orient) DatumCase315(anno, tertiaryParallel, hasRelationships); else DatumCase52(anno, tertiaryParallel, hasRelationships); }
+				else if (orient)	DatumCase39(anno, tertiaryParallel, hasRelationships);
 				else				DatumCase32(anno, tertiaryParallel, hasRelationships);
 			}
 			else {

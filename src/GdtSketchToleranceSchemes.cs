@@ -145,8 +145,9 @@ namespace MidaVex.GenerativeToleranceSchemes
                 {
                     af.TertiaryFeatures.Add(ter.Feature);
                 }
-                // This adds to the generator's assembly features on every call without clearing
-                // them first.
+                // Only this call's datum features make the assembly method; those of an earlier
+                // call belong to features no longer in the part.
+                _generative.AssemblyFeatures.Clear();
                 _generative.AssemblyFeatures.Add(af);
 
                 _generative.Part = part;
@@ -476,9 +477,8 @@ namespace MidaVex.GenerativeToleranceSchemes
 
         /// <summary>
         /// Merges neighboring arcs with the same center and direction, and neighboring collinear
-        /// lines that join end to start. When one of the pair is a datum, that one is removed and
-        /// the survivor is stretched over both. This looks inverted, so it is left as it stands. A
-        /// pair where both are datums is never merged. The first and last elements are not compared
+        /// lines that join end to start. When one of the pair is a datum, the other one is removed
+        /// and the datum is stretched over both. A pair where both are datums is never merged. The first and last elements are not compared
         /// with each other.
         /// </summary>
         private void ConcatenateSimilar(List<GdtSketchObject> loop)
@@ -496,7 +496,7 @@ namespace MidaVex.GenerativeToleranceSchemes
                             arc1.EndPt.Distance(arc2.StartPt) < Epsilon &&
                             arc1.Ccw == arc2.Ccw)
                         {
-                            if (_datumObjects.Contains(arc1))
+                            if (_datumObjects.Contains(arc2))
                             {
                                 arc2.StartPt.XYZ(arc1.StartPt.X, arc1.StartPt.Y, arc1.StartPt.Z);
                                 loop.RemoveAt(i - 1);
@@ -522,7 +522,7 @@ namespace MidaVex.GenerativeToleranceSchemes
                             (new GeoPoint(line2.Line.X, line2.Line.Y, line2.Line.Z)) < Epsilon
                             && new GeoVector(line1.Line.I, line1.Line.J, line1.Line.K).Dot(new GeoVector(line2.Line.I, line2.Line.J, line2.Line.K)) > 0.99999)
                         {
-                            if (_datumObjects.Contains(line1))
+                            if (_datumObjects.Contains(line2))
                             {
                                 // Redefines line2 to run from line1's start to line2's end.
                                 line2.SetLine(line1.Line.X, line1.Line.Y, line1.Line.Z,

@@ -653,8 +653,8 @@ namespace MidaVex.GdtAnalysis
             if (Feature == null || _origin == null)
                 return 0;
             GeoUnitVector a = new GeoUnitVector(), b = new GeoUnitVector();
-            if (Feature.AngleBetweenOriginData(GdtActualNominal.Nominal, a) != GdtFeature.GdtAngleBetweenOriginType.EUSIN_ACTUAL ||
-                _origin.AngleBetweenOriginData(GdtActualNominal.Nominal, b) != GdtFeature.GdtAngleBetweenOriginType.EUSIN_ACTUAL)
+            if (Feature.AngleBetweenOriginData(GdtActualNominal.Nominal, a) == GdtFeature.GdtAngleBetweenOriginType.EUSIN_NONE ||
+                _origin.AngleBetweenOriginData(GdtActualNominal.Nominal, b) == GdtFeature.GdtAngleBetweenOriginType.EUSIN_NONE)
                 return 0;
             return Math.Acos(Math.Min(1, Math.Abs(a.Dot(b)))) * 180.0 / Math.PI;
         }

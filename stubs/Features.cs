@@ -59,7 +59,8 @@ namespace MidaVex.GdtAnalysis
             PointOnLine = 4
         }
 
-        public enum GdtAngleBetweenOriginType { EUSIN_NONE, EUSIN_ACTUAL }
+        /// <summary>An axis gives its direction (EUSIN_ACTUAL), a plane its normal (EUSIN_NORMAL).</summary>
+        public enum GdtAngleBetweenOriginType { EUSIN_NONE, EUSIN_ACTUAL, EUSIN_NORMAL }
 
         /// <summary>
         /// Fills origin and direction with the nominal point and direction that distances are
@@ -81,11 +82,11 @@ namespace MidaVex.GdtAnalysis
         {
             GeoPoint p;
             GeoVector v;
-            OriginData(out p, out v);
-            if (v == null)
+            GdtDistanceBetweenOriginType type = OriginData(out p, out v);
+            if (v == null || (type != GdtDistanceBetweenOriginType.Line && type != GdtDistanceBetweenOriginType.Plane))
                 return GdtAngleBetweenOriginType.EUSIN_NONE;
             direction.IJK(v.I, v.J, v.K);
-            return GdtAngleBetweenOriginType.EUSIN_ACTUAL;
+            return type == GdtDistanceBetweenOriginType.Line ? GdtAngleBetweenOriginType.EUSIN_ACTUAL : GdtAngleBetweenOriginType.EUSIN_NORMAL;
         }
 
         internal virtual GdtDistanceBetweenOriginType OriginData(out GeoPoint origin, out GeoVector direction)
