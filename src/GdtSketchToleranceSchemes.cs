@@ -478,7 +478,8 @@ namespace MidaVex.GenerativeToleranceSchemes
         /// <summary>
         /// Merges neighboring arcs with the same center and direction, and neighboring collinear
         /// lines that join end to start. When one of the pair is a datum, the other one is removed
-        /// and the datum is stretched over both. A pair where both are datums is never merged. The first and last elements are not compared
+        /// and the datum is stretched over both. A pair where both are datums is never merged. The
+        /// first and last elements are not compared
         /// with each other.
         /// </summary>
         private void ConcatenateSimilar(List<GdtSketchObject> loop)

@@ -20,11 +20,10 @@ namespace MidaVex.GdtAnalysis
         public void Remove(int index) { _items.RemoveAt(index); }
         public bool Contains(GdtAnnotation annotation) { return _items.Contains(annotation); }
         public void Clear() { _items.Clear(); }
-        /// <summary>Adds every annotation of this collection to target, from index on.</summary>
+        /// <summary>Puts every annotation of this collection into target at position index.</summary>
         public void CopyTo(GdtAnnotationCollection target, int index)
         {
-            for (int i = index; i < _items.Count; i++)
-                target.Add(_items[i]);
+            target._items.InsertRange(index, _items);
         }
         public IEnumerator GetEnumerator() { return _items.GetEnumerator(); }
     }
@@ -37,16 +36,17 @@ namespace MidaVex.GdtAnalysis
         public GdtFeature Feature
         {
             get { return _feature; }
-            set { _feature = Relink(_feature, value); }
+            set { GdtFeature old = _feature; _feature = value; Relink(old, value); }
         }
 
-        protected T Relink<T>(T old, T now) where T : GdtObject
+        /// <summary>Called once a reference has changed from old to now: links now, and unlinks old
+        /// when this annotation no longer refers to it at all.</summary>
+        protected void Relink(GdtObject old, GdtObject now)
         {
-            if (old != null)
-                old.Unlink(this);
             if (now != null)
                 now.Link(this);
-            return now;
+            if (old != null && old != now && !References(old))
+                old.Unlink(this);
         }
 
         /// <summary>True when this annotation still refers to obj as feature, origin or datum.</summary>
@@ -127,21 +127,19 @@ namespace MidaVex.GdtAnalysis
         private GdtAppliedDatumCollection _sec = new GdtAppliedDatumCollection();
         private GdtAppliedDatumCollection _ter = new GdtAppliedDatumCollection();
 
-        public void SetPrimaryDatums(GdtAppliedDatumCollection datums) { _pri = SetTier(_pri, datums); }
-        public void SetSecondaryDatums(GdtAppliedDatumCollection datums) { _sec = SetTier(_sec, datums); }
-        public void SetTertiaryDatums(GdtAppliedDatumCollection datums) { _ter = SetTier(_ter, datums); }
+        public void SetPrimaryDatums(GdtAppliedDatumCollection datums) { GdtAppliedDatumCollection old = _pri; _pri = datums ?? new GdtAppliedDatumCollection(); Relink(old, _pri); }
+        public void SetSecondaryDatums(GdtAppliedDatumCollection datums) { GdtAppliedDatumCollection old = _sec; _sec = datums ?? new GdtAppliedDatumCollection(); Relink(old, _sec); }
+        public void SetTertiaryDatums(GdtAppliedDatumCollection datums) { GdtAppliedDatumCollection old = _ter; _ter = datums ?? new GdtAppliedDatumCollection(); Relink(old, _ter); }
         public GdtAppliedDatumCollection GetPrimaryDatums() { return _pri; }
         public GdtAppliedDatumCollection GetSecondaryDatums() { return _sec; }
         public GdtAppliedDatumCollection GetTertiaryDatums() { return _ter; }
 
-        private GdtAppliedDatumCollection SetTier(GdtAppliedDatumCollection old, GdtAppliedDatumCollection now)
+        private void Relink(GdtAppliedDatumCollection old, GdtAppliedDatumCollection now)
         {
-            now = now ?? new GdtAppliedDatumCollection();
-            for (int i = 0; i < old.Count; i++)
-                Relink(old[i].Datum, null);
             for (int i = 0; i < now.Count; i++)
                 Relink(null, now[i].Datum);
-            return now;
+            for (int i = 0; i < old.Count; i++)
+                Relink(old[i].Datum, null);
         }
 
         private IEnumerable<GdtAppliedDatumCollection> Tiers() { yield return _pri; yield return _sec; yield return _ter; }
@@ -510,7 +508,7 @@ namespace MidaVex.GdtAnalysis
     public class GdtTangency : GdtAnnotation
     {
         private GdtFeature _origin;
-        public GdtFeature OriginFeature { get { return _origin; } set { _origin = Relink(_origin, value); } }
+        public GdtFeature OriginFeature { get { return _origin; } set { GdtFeature old = _origin; _origin = value; Relink(old, value); } }
         internal override bool References(GdtObject obj) { return obj == _origin || base.References(obj); }
     }
 
@@ -554,7 +552,7 @@ namespace MidaVex.GdtAnalysis
         private GdtFeature _origin;
         private GeoUnitVector _direction;
 
-        public GdtFeature OriginFeature { get { return _origin; } set { _origin = Relink(_origin, value); } }
+        public GdtFeature OriginFeature { get { return _origin; } set { GdtFeature old = _origin; _origin = value; Relink(old, value); } }
         public GdtDistanceDimension Dimension { get; set; }
         public GdtDistanceBetweenDirection Direction { get; set; }
         public bool NormalTo { get; set; }
@@ -639,7 +637,7 @@ namespace MidaVex.GdtAnalysis
         public enum GdtAngleDimension { Angle }
         private GdtFeature _origin;
         private GeoUnitVector _direction;
-        public GdtFeature OriginFeature { get { return _origin; } set { _origin = Relink(_origin, value); } }
+        public GdtFeature OriginFeature { get { return _origin; } set { GdtFeature old = _origin; _origin = value; Relink(old, value); } }
         public GdtAngleDimension Dimension { get; set; }
         public GdtAngleBetweenDirection Direction { get; set; }
         public void SetDirectionVector(GeoUnitVector vector) { _direction = vector; }

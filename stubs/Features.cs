@@ -145,10 +145,8 @@ namespace MidaVex.GdtAnalysis
         public GdtAppliedFeature(GdtFeature feature, GdtActualNominal actualNominal)
         {
             Feature = feature;
-            ActualNominal = actualNominal;
         }
         public GdtFeature Feature { get; private set; }
-        public GdtActualNominal ActualNominal { get; private set; }
     }
 
     public class GdtAppliedFeatureCollection : IEnumerable
@@ -408,10 +406,8 @@ namespace MidaVex.GdtAnalysis
     /// <summary>The point where two features meet.</summary>
     public class GdtIntersectPoint : GdtSimplePoint
     {
-        public GdtAppliedFeature Feature1 { get; private set; }
-        public GdtAppliedFeature Feature2 { get; private set; }
-        public void SetFeature1(GdtAppliedFeature feature) { Feature1 = feature; Part(feature.Feature); }
-        public void SetFeature2(GdtAppliedFeature feature) { Feature2 = feature; Part(feature.Feature); }
+        public void SetFeature1(GdtAppliedFeature feature) { Part(feature.Feature); }
+        public void SetFeature2(GdtAppliedFeature feature) { Part(feature.Feature); }
     }
 
     // ---- surfaces, fillets, chamfers ----

@@ -271,14 +271,13 @@ namespace MidaVex.Geometry
     /// </summary>
     public class GeoTransform
     {
-        public GeoTransform() : this(new GeoPoint(0, 0, 0), new GeoVector(1, 0, 0), new GeoVector(0, 1, 0)) { }
         public GeoTransform(GeoPoint origin, GeoVector axis1, GeoVector axis2) { Transform(origin, axis1, axis2); }
         public double X { get; private set; }
         public double Y { get; private set; }
         public double Z { get; private set; }
-        public GeoUnitVector XAxis { get; private set; }
-        public GeoUnitVector YAxis { get; private set; }
-        public GeoUnitVector ZAxis { get; private set; }
+        internal GeoUnitVector XAxis { get; private set; }
+        internal GeoUnitVector YAxis { get; private set; }
+        internal GeoUnitVector ZAxis { get; private set; }
 
         /// <summary>Sets the frame in place: origin, X along axis1, Y the part of axis2 square to X.</summary>
         public void Transform(GeoPoint origin, GeoVector axis1, GeoVector axis2)
@@ -289,13 +288,6 @@ namespace MidaVex.Geometry
             XAxis = x;
             ZAxis = z;
             YAxis = z.Cross(x);
-        }
-
-        /// <summary>A part point expressed in the frame's coordinates.</summary>
-        public GeoPoint ToFrame(GeoPoint pt)
-        {
-            GeoVector v = new GeoVector(X, Y, Z, pt.X, pt.Y, pt.Z);
-            return new GeoPoint(v.Dot(XAxis), v.Dot(YAxis), v.Dot(ZAxis));
         }
     }
 

@@ -13,11 +13,10 @@ namespace MidaVex.GdtAnalysisSupport
         public GdtAnnotationCollection Annotations { get { return _annotations; } }
         public GdtAnnotation PartTolerance { get; set; }
 
-        /// <summary>Takes the annotation out of the part and drops its links to features and datums.</summary>
+        /// <summary>Takes the annotation out of the part; it keeps its feature and datums.</summary>
         public void RemoveAnnotation(GdtAnnotation annotation)
         {
             _annotations.Remove(annotation);
-            ReleaseGdtObject(annotation);
         }
 
         /// <summary>Drops the links an annotation holds to features and datums.</summary>

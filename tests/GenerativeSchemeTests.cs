@@ -80,13 +80,20 @@ namespace MidaVex.GenerativeToleranceSchemes.Tests
         }
 
         [Fact]
-        public void ApplySizeOffGivesNoSizes()
+        public void BlindHoleGetsADepth_ApplySizeOffGivesNoSizeOrDepth()
         {
             GdtGenerativeToleranceSchemes scheme = Scheme(out GdtPart part, out _, out GdtCylinder[] holes);
-            scheme.Rules.ApplySize = false;
+            holes[1].IsBlind = true;
             Assert.True(scheme.CreateTolerances());
-            Assert.DoesNotContain(part.Annotations.Cast<GdtAnnotation>(), a => a is GdtDiameter);
-            Assert.Single(On(part, holes[1]).OfType<GdtPosition>());
+            Assert.Empty(On(part, holes[0]).OfType<GdtDepth>());
+            Assert.Single(On(part, holes[1]).OfType<GdtDepth>());
+
+            GdtGenerativeToleranceSchemes noSize = Scheme(out GdtPart part2, out _, out GdtCylinder[] holes2);
+            holes2[1].IsBlind = true;
+            noSize.Rules.ApplySize = false;
+            Assert.True(noSize.CreateTolerances());
+            Assert.DoesNotContain(part2.Annotations.Cast<GdtAnnotation>(), a => a is GdtDimensionTolerance && !(a is GdtDistanceBetween));
+            Assert.Single(On(part2, holes2[1]).OfType<GdtPosition>());
         }
     }
 }
