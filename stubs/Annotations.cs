@@ -545,14 +545,29 @@ namespace MidaVex.GdtAnalysis
     }
 
     /// <summary>A dimension measured from an origin feature to the feature.</summary>
-    public class GdtDistanceBetween : GdtDimensionTolerance
+    public abstract class GdtOriginDimension : GdtDimensionTolerance
+    {
+        private GdtFeature _origin;
+        public GdtFeature OriginFeature { get { return _origin; } set { GdtFeature old = _origin; _origin = value; Relink(old, value); } }
+        internal override bool References(GdtObject obj) { return obj == _origin || base.References(obj); }
+        internal override void Release() { OriginFeature = null; base.Release(); }
+        public override bool Check() { return _origin != null && base.Check(); }
+
+        public override GdtFeatureCollection GetControllingFeatures()
+        {
+            GdtFeatureCollection ret = new GdtFeatureCollection();
+            if (_origin != null)
+                ret.Add(_origin);
+            return ret;
+        }
+    }
+
+    public class GdtDistanceBetween : GdtOriginDimension
     {
         public enum GdtDistanceBetweenDirection { DstBtwn_NormalTo, PointOnLine, gdbTheX, gdbTheY, gdbTheZ }
         public enum GdtDistanceDimension { Linear, Dstbtwn_Joint }
-        private GdtFeature _origin;
         private GeoUnitVector _direction;
 
-        public GdtFeature OriginFeature { get { return _origin; } set { GdtFeature old = _origin; _origin = value; Relink(old, value); } }
         public GdtDistanceDimension Dimension { get; set; }
         public GdtDistanceBetweenDirection Direction { get; set; }
         public bool NormalTo { get; set; }
@@ -567,18 +582,6 @@ namespace MidaVex.GdtAnalysis
         /// <summary>The direction set on the dimension, or null.</summary>
         public GeoUnitVector GetDirectionVector() { return _direction; }
 
-        internal override bool References(GdtObject obj) { return obj == _origin || base.References(obj); }
-        internal override void Release() { OriginFeature = null; base.Release(); }
-        public override bool Check() { return _origin != null && base.Check(); }
-
-        public override GdtFeatureCollection GetControllingFeatures()
-        {
-            GdtFeatureCollection ret = new GdtFeatureCollection();
-            if (_origin != null)
-                ret.Add(_origin);
-            return ret;
-        }
-
         /// <summary>
         /// The nominal distance from the origin feature to the feature: along the direction set,
         /// else along the named axis, else along the origin plane's normal, else square to the
@@ -586,12 +589,12 @@ namespace MidaVex.GdtAnalysis
         /// </summary>
         public double ComputeNominal()
         {
-            if (Feature == null || _origin == null)
+            if (Feature == null || OriginFeature == null)
                 return 0;
             GeoPoint pf, po;
             GeoVector vf, vo;
             Feature.OriginData(out pf, out vf);
-            GdtFeature.GdtDistanceBetweenOriginType to = _origin.OriginData(out po, out vo);
+            GdtFeature.GdtDistanceBetweenOriginType to = OriginFeature.OriginData(out po, out vo);
             if (pf == null || po == null)
                 return 0;
             GeoVector d = new GeoVector(po, pf);
@@ -631,28 +634,23 @@ namespace MidaVex.GdtAnalysis
     }
 
     /// <summary>An angle measured from an origin feature to the feature, in degrees.</summary>
-    public class GdtAngleBetween : GdtDimensionTolerance
+    public class GdtAngleBetween : GdtOriginDimension
     {
         public enum GdtAngleBetweenDirection { Angl_FromstobOut, Angl_FromstobIn }
         public enum GdtAngleDimension { Angle }
-        private GdtFeature _origin;
         private GeoUnitVector _direction;
-        public GdtFeature OriginFeature { get { return _origin; } set { GdtFeature old = _origin; _origin = value; Relink(old, value); } }
         public GdtAngleDimension Dimension { get; set; }
         public GdtAngleBetweenDirection Direction { get; set; }
         public void SetDirectionVector(GeoUnitVector vector) { _direction = vector; }
-        internal override bool References(GdtObject obj) { return obj == _origin || base.References(obj); }
-        internal override void Release() { OriginFeature = null; base.Release(); }
-        public override bool Check() { return _origin != null && base.Check(); }
 
         /// <summary>The angle between the two features' nominal directions, in degrees (0 to 90).</summary>
         public double ComputeNominal()
         {
-            if (Feature == null || _origin == null)
+            if (Feature == null || OriginFeature == null)
                 return 0;
             GeoUnitVector a = new GeoUnitVector(), b = new GeoUnitVector();
             if (Feature.AngleBetweenOriginData(GdtActualNominal.Nominal, a) == GdtFeature.GdtAngleBetweenOriginType.EUSIN_NONE ||
-                _origin.AngleBetweenOriginData(GdtActualNominal.Nominal, b) == GdtFeature.GdtAngleBetweenOriginType.EUSIN_NONE)
+                OriginFeature.AngleBetweenOriginData(GdtActualNominal.Nominal, b) == GdtFeature.GdtAngleBetweenOriginType.EUSIN_NONE)
                 return 0;
             return Math.Acos(Math.Min(1, Math.Abs(a.Dot(b)))) * 180.0 / Math.PI;
         }
