@@ -89,11 +89,13 @@ namespace MidaVex.GdtAnalysis
             return type == GdtDistanceBetweenOriginType.Line ? GdtAngleBetweenOriginType.EUSIN_ACTUAL : GdtAngleBetweenOriginType.EUSIN_NORMAL;
         }
 
+        /// <summary>The nominal shape of a feature with an axis (cylinder, cone, slot, ...), or null.</summary>
+        protected GeoAxisShape NomShape { get; set; }
+
+        /// <summary>A feature with an axis is measured from its axis; one with no geometry from nothing.</summary>
         internal virtual GdtDistanceBetweenOriginType OriginData(out GeoPoint origin, out GeoVector direction)
         {
-            origin = null;
-            direction = null;
-            return GdtDistanceBetweenOriginType.DstBtwn_None;
+            return Axis(NomShape, out origin, out direction);
         }
 
         internal static GdtDistanceBetweenOriginType Along(GeoPlane p, out GeoPoint origin, out GeoVector direction)
@@ -242,13 +244,8 @@ namespace MidaVex.GdtAnalysis
 
     public class GdtSimpleCylinder : GdtEndedFeature
     {
-        private GeoCylinder _cylinder;
-        public GeoCylinder GetNomCylinder() { return _cylinder; }
-        public void SetNomCylinder(GeoCylinder cylinder) { _cylinder = cylinder; }
-        internal override GdtDistanceBetweenOriginType OriginData(out GeoPoint origin, out GeoVector direction)
-        {
-            return Axis(_cylinder, out origin, out direction);
-        }
+        public GeoCylinder GetNomCylinder() { return (GeoCylinder)NomShape; }
+        public void SetNomCylinder(GeoCylinder cylinder) { NomShape = cylinder; }
     }
 
     public class GdtCylinder : GdtSimpleCylinder, IMeasurePoints
@@ -262,13 +259,8 @@ namespace MidaVex.GdtAnalysis
 
     public class GdtSimpleCone : GdtEndedFeature
     {
-        private GeoCone _cone;
-        public GeoCone GetNomCone() { return _cone; }
-        public void SetNomCone(GeoCone cone) { _cone = cone; }
-        internal override GdtDistanceBetweenOriginType OriginData(out GeoPoint origin, out GeoVector direction)
-        {
-            return Axis(_cone, out origin, out direction);
-        }
+        public GeoCone GetNomCone() { return (GeoCone)NomShape; }
+        public void SetNomCone(GeoCone cone) { NomShape = cone; }
     }
 
     public class GdtCone : GdtSimpleCone, IMeasurePoints
@@ -298,13 +290,8 @@ namespace MidaVex.GdtAnalysis
 
     public class GdtSimpleTorus : GdtFeature
     {
-        private GeoTorus _torus;
-        public GeoTorus GetNomTorus() { return _torus; }
-        public void SetNomTorus(GeoTorus torus) { _torus = torus; }
-        internal override GdtDistanceBetweenOriginType OriginData(out GeoPoint origin, out GeoVector direction)
-        {
-            return Axis(_torus, out origin, out direction);
-        }
+        public GeoTorus GetNomTorus() { return (GeoTorus)NomShape; }
+        public void SetNomTorus(GeoTorus torus) { NomShape = torus; }
     }
 
     public class GdtTorus : GdtSimpleTorus, IMeasurePoints { }
@@ -320,13 +307,8 @@ namespace MidaVex.GdtAnalysis
 
     public class GdtSimpleCircle : GdtFeature
     {
-        private GeoCircle _circle;
-        public GeoCircle GetNomCircle() { return _circle; }
-        public void SetNomCircle(GeoCircle circle) { _circle = circle; }
-        internal override GdtDistanceBetweenOriginType OriginData(out GeoPoint origin, out GeoVector direction)
-        {
-            return Axis(_circle, out origin, out direction);
-        }
+        public GeoCircle GetNomCircle() { return (GeoCircle)NomShape; }
+        public void SetNomCircle(GeoCircle circle) { NomShape = circle; }
     }
 
     public class GdtCircle : GdtSimpleCircle, IMeasurePoints
@@ -339,13 +321,8 @@ namespace MidaVex.GdtAnalysis
 
     public class GdtSimpleEllipse : GdtFeature
     {
-        private GeoEllipse _ellipse;
-        public GeoEllipse GetNomEllipse() { return _ellipse; }
-        public void SetNomEllipse(GeoEllipse ellipse) { _ellipse = ellipse; }
-        internal override GdtDistanceBetweenOriginType OriginData(out GeoPoint origin, out GeoVector direction)
-        {
-            return Axis(_ellipse, out origin, out direction);
-        }
+        public GeoEllipse GetNomEllipse() { return (GeoEllipse)NomShape; }
+        public void SetNomEllipse(GeoEllipse ellipse) { NomShape = ellipse; }
     }
 
     public class GdtEllipse : GdtSimpleEllipse, IMeasurePoints { }
@@ -431,13 +408,8 @@ namespace MidaVex.GdtAnalysis
 
     public class GdtSimpleClosedSlot : GdtEndedFeature
     {
-        private GeoClosedSlot _slot;
-        public GeoClosedSlot GetNomClosedSlot() { return _slot; }
-        public void SetNomClosedSlot(GeoClosedSlot slot) { _slot = slot; }
-        internal override GdtDistanceBetweenOriginType OriginData(out GeoPoint origin, out GeoVector direction)
-        {
-            return Axis(_slot, out origin, out direction);
-        }
+        public GeoClosedSlot GetNomClosedSlot() { return (GeoClosedSlot)NomShape; }
+        public void SetNomClosedSlot(GeoClosedSlot slot) { NomShape = slot; }
     }
 
     public class GdtClosedSlot : GdtSimpleClosedSlot, IMeasurePoints { }
@@ -449,26 +421,16 @@ namespace MidaVex.GdtAnalysis
 
     public class GdtOpenSlot : GdtFeature, IMeasurePoints
     {
-        private GeoOpenSlot _slot;
-        public GeoOpenSlot GetNomOpenSlot() { return _slot; }
-        public void SetNomOpenSlot(GeoOpenSlot slot) { _slot = slot; }
+        public GeoOpenSlot GetNomOpenSlot() { return (GeoOpenSlot)NomShape; }
+        public void SetNomOpenSlot(GeoOpenSlot slot) { NomShape = slot; }
         public double NomLength { get; set; }
         public double NomHeight { get; set; }
-        internal override GdtDistanceBetweenOriginType OriginData(out GeoPoint origin, out GeoVector direction)
-        {
-            return Axis(_slot, out origin, out direction);
-        }
     }
 
     public class GdtSimpleNotch : GdtFeature
     {
-        private GeoNotch _notch;
-        public GeoNotch GetNomNotch() { return _notch; }
-        public void SetNomNotch(GeoNotch notch) { _notch = notch; }
-        internal override GdtDistanceBetweenOriginType OriginData(out GeoPoint origin, out GeoVector direction)
-        {
-            return Axis(_notch, out origin, out direction);
-        }
+        public GeoNotch GetNomNotch() { return (GeoNotch)NomShape; }
+        public void SetNomNotch(GeoNotch notch) { NomShape = notch; }
     }
 
     public class GdtNotch : GdtSimpleNotch, IMeasurePoints
@@ -523,11 +485,10 @@ namespace MidaVex.GdtAnalysis
 
     public class GdtCompoundClosedSlot3D : GdtTwoPlaneFeature
     {
-        private GeoClosedSlot _slot;
         private GeoPlane _top, _bottomPlane;
         private IMeasurePoints _end1, _end2;
-        public GeoClosedSlot GetNomClosedSlot() { return _slot; }
-        public void SetNomClosedSlot(GeoClosedSlot slot) { _slot = slot; }
+        public GeoClosedSlot GetNomClosedSlot() { return (GeoClosedSlot)NomShape; }
+        public void SetNomClosedSlot(GeoClosedSlot slot) { NomShape = slot; }
         public GeoPlane GetNomTop() { return _top; }
         public GeoPlane GetNomBottom() { return _bottomPlane; }
         public void SetNomTop(GeoPlane top) { _top = top; }
@@ -535,52 +496,33 @@ namespace MidaVex.GdtAnalysis
         public IMeasurePoints GetEndFeature1() { return _end1; }
         public IMeasurePoints GetEndFeature2() { return _end2; }
         public void SetEndFeatures(GdtFeature end1, GdtFeature end2) { _end1 = (IMeasurePoints)Part(end1); _end2 = (IMeasurePoints)Part(end2); }
-        internal override GdtDistanceBetweenOriginType OriginData(out GeoPoint origin, out GeoVector direction)
-        {
-            return Axis(_slot, out origin, out direction);
-        }
     }
 
     public class GdtCompoundNotch : GdtTwoPlaneFeature
     {
-        private GeoNotch _notch;
         private GdtFeature _openSide;
         private IMeasurePoints _closedEnd;
-        public GeoNotch GetNomNotch() { return _notch; }
-        public void SetNomNotch(GeoNotch notch) { _notch = notch; }
+        public GeoNotch GetNomNotch() { return (GeoNotch)NomShape; }
+        public void SetNomNotch(GeoNotch notch) { NomShape = notch; }
         public GdtFeature GetOpenSideReferenceFeature() { return _openSide; }
         public void SetOpenSideReferenceFeature(GdtFeature feature) { _openSide = Part(feature); }
         public IMeasurePoints GetClosedEndFeature() { return _closedEnd; }
         public void SetClosedEndFeature(GdtFeature feature) { _closedEnd = (IMeasurePoints)Part(feature); }
-        internal override GdtDistanceBetweenOriginType OriginData(out GeoPoint origin, out GeoVector direction)
-        {
-            return Axis(_notch, out origin, out direction);
-        }
     }
 
     public class GdtCompoundWedge : GdtTwoPlaneFeature
     {
-        private GeoWedge _wedge;
         private GdtFeature _intersect;
-        public GeoWedge GetNomCompoundWedge() { return _wedge; }
-        public void SetNomCompoundWedge(GeoWedge wedge) { _wedge = wedge; }
+        public GeoWedge GetNomCompoundWedge() { return (GeoWedge)NomShape; }
+        public void SetNomCompoundWedge(GeoWedge wedge) { NomShape = wedge; }
         public GdtFeature GetIntersectPlaneFeature() { return _intersect; }
         public void SetIntersectPlaneFeature(GdtFeature feature) { _intersect = Part(feature); }
-        internal override GdtDistanceBetweenOriginType OriginData(out GeoPoint origin, out GeoVector direction)
-        {
-            return Axis(_wedge, out origin, out direction);
-        }
     }
 
     public class GdtCompoundWidth : GdtTwoPlaneFeature
     {
-        private GeoOpenSlot _width;
-        public GeoOpenSlot GetNomCompoundWidth() { return _width; }
-        public void SetNomCompoundWidth(GeoOpenSlot width) { _width = width; }
-        internal override GdtDistanceBetweenOriginType OriginData(out GeoPoint origin, out GeoVector direction)
-        {
-            return Axis(_width, out origin, out direction);
-        }
+        public GeoOpenSlot GetNomCompoundWidth() { return (GeoOpenSlot)NomShape; }
+        public void SetNomCompoundWidth(GeoOpenSlot width) { NomShape = width; }
     }
 
     public class GdtExtrude : GdtCompoundFeature
