@@ -218,10 +218,10 @@ namespace MidaVex.GenerativeToleranceSchemes
 						}
 					}
 					}
-					// Every axis feature passes here after its own branch, so for all of them
-					// Origin becomes Top. For features without end planes, or a compound hole with
-					// no cylinder or cone, Top is null and so Origin ends up null.
-					this._origin = this._top;
+					// A compound hole takes its Top as Origin. When its sub-features have no end
+					// planes Top stays null, and Origin keeps the first sub-feature's point.
+					if( this._top != null )
+						this._origin = this._top;
 				}
 					else if( feat is GdtClosedSlot3D )
 				{

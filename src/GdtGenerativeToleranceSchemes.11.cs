@@ -301,11 +301,11 @@ namespace MidaVex.GenerativeToleranceSchemes
 
 					// The primary datum feature must have X, Y and Z all marked controlled while
 					// holding no X, Y or Z controls of its own, so its location came from
-					// elsewhere. The plane's first Z control must also not list that primary
-					// feature among its controlling features.
+					// elsewhere. The plane's first Z control, when it has one, must also not list
+					// that primary feature among its controlling features.
 					if ((priVF != null) && priVF.XControlled && priVF.YControlled && priVF.ZControlled
 						&& (priVF.XControls.Count == 0) && (priVF.YControls.Count == 0) && (priVF.ZControls.Count == 0)
-						&& !vf.ZControls[0].GetControllingFeatures().Contains(priVF.Feature))
+						&& (vf.ZControls.Count == 0 || !vf.ZControls[0].GetControllingFeatures().Contains(priVF.Feature)))
 					{
 						retVal = true;
 					}

@@ -465,7 +465,7 @@ namespace MidaVex.GenerativeToleranceSchemes {
 				// the orientation check.
 				if (tv != null && tv.Feature is GdtPattern) {
 					if (!hasRelationships || !tv.XControlled || !tv.YControlled || !tv.ZControlled) {
-						GdtAnnotationCollection gac = this.CreateDatumLocation(tv,_masterPrimary,new GdtAppliedDatumCollection(),new GdtAppliedDatumCollection(),_rules.TertiaryFOSValue,_rules.TertiaryNonFOSValue,true);
+						GdtAnnotationCollection gac = this.CreateDatumLocation(tv,_masterPrimary,new GdtAppliedDatumCollection(),new GdtAppliedDatumCollection(),_rules.SecondaryFOSValue,_rules.SecondaryNonFOSValue,true);
 						if (gac != null) {
 							for (int j=0;j<gac.Count;j++) {
 								anno.Add(gac[j]);

@@ -267,7 +267,7 @@ private GdtAnnotationCollection CreateSize(GdtVerifiedFeature vf)
     {
       GdtAngleSize sAngle = new GdtAngleSize();
       sAngle.Feature = f;
-      sAngle.Type = _rules.ConeAngleBlockTolerance ? GdtDimensionTolerance.GdtDimensionType.BLOCK : GdtDimensionTolerance.GdtDimensionType.PLUS_MINUS;
+      sAngle.Type = _rules.WedgeAngleBlockTolerance ? GdtDimensionTolerance.GdtDimensionType.BLOCK : GdtDimensionTolerance.GdtDimensionType.PLUS_MINUS;
       sAngle.BlockToleranceDecimalPlaces = _rules.WedgeAngleBlockToleranceDecimalPlaces;
       sAngle.MinusTolerance = _rules.WedgeAngleLower;
       sAngle.PlusTolerance = _rules.WedgeAngleUpper;
@@ -608,8 +608,8 @@ private GdtAnnotationCollection CreateSize(GdtVerifiedFeature vf)
       }
 
       // The recursive call returns null when its feature already has the controls or matches no
-      // kind, so the pattern then ends at the final null as well.
-      GdtAnnotationCollection ret = CreateSize(subVf);
+      // kind, so the pattern then ends at the final null as well, as it does without subVf.
+      GdtAnnotationCollection ret = subVf != null ? CreateSize(subVf) : null;
       // Every feature is set on the pattern so the new tolerances are attached to the pattern and
       // not to the single instance.
       if (ret != null)

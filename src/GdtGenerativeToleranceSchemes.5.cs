@@ -1130,6 +1130,14 @@ namespace MidaVex.GenerativeToleranceSchemes
                     }
                 }
 
+                // With no cylinder the position is released, as at every other exit.
+                if (cylOuter == null)
+                {
+                    position.SetPrimaryDatums(new GdtAppliedDatumCollection());
+                    position.SetSecondaryDatums(new GdtAppliedDatumCollection());
+                    position.SetTertiaryDatums(new GdtAppliedDatumCollection());
+                    GdtPart.ReleaseGdtObject(position);
+                }
                 return collection;
             }
             else if (objFeature is GdtPattern)

@@ -1547,7 +1547,7 @@ namespace MidaVex.GenerativeToleranceSchemes
                     // This searches the sorted verified features for the entry of the pattern's
                     // first member. The other branches then treat that entry as representative of
                     // every member.
-                    for (int i = 1; !found && i < _spv.SortedFeatures.Count; i++)
+                    for (int i = 0; !found && i < _spv.SortedFeatures.Count; i++)
                     {
                             if (subs[0].Feature.Equals(_spv.SortedFeatures[i].Feature))
                             {
@@ -1729,10 +1729,11 @@ namespace MidaVex.GenerativeToleranceSchemes
                                     if (rem)
                                     {
                                         // A distance that is zero for every member is detached
-                                        // from both ends and dropped.
+                                        // from both ends, dropped and released.
                                         db.Feature = null;
                                         db.OriginFeature = null;
                                         col2.Remove(i);
+                                        GdtPart.ReleaseGdtObject(db);
                                     }
                                     else
                                     {

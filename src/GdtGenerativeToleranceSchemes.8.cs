@@ -65,8 +65,8 @@ namespace MidaVex.GenerativeToleranceSchemes
             }
             GdtAppliedFeatureCollection subFeatures = Extrude.GetSubFeatures();
             GdtFeatureCollection subFeaturesCollected = new GdtFeatureCollection();
-            // Only planes and intersect lines are collected here, including those that come from
-            // expanded patterns; cylinders can only enter the set if they are added later.
+            // Planes, holes and intersect lines are collected here, including those that come from
+            // expanded patterns.
             for (int i = 0; i < subFeatures.Count; i++)
             {
                 if (subFeatures[i].Feature is GdtPattern)
@@ -75,13 +75,13 @@ namespace MidaVex.GenerativeToleranceSchemes
                     ExpandPattern(subFeatures[i].Feature as GdtPattern, pfeat);
                     for (int j = 0; j < pfeat.Count; j++)
                     {
-                        if (pfeat[j] is GdtPlane || pfeat[j] is GdtIntersectLine)
+                        if (pfeat[j] is GdtPlane || pfeat[j] is GdtIntersectLine || pfeat[j] is GdtCylinder)
                         {
                             subFeaturesCollected.Add(pfeat[j]);
                         }
                     }
                 }
-                else if (subFeatures[i].Feature is GdtPlane || subFeatures[i].Feature is GdtIntersectLine)
+                else if (subFeatures[i].Feature is GdtPlane || subFeatures[i].Feature is GdtIntersectLine || subFeatures[i].Feature is GdtCylinder)
                     subFeaturesCollected.Add(subFeatures[i].Feature);
             }
             // add other intersection lines that depend on two planes in subfeatures
@@ -95,7 +95,7 @@ namespace MidaVex.GenerativeToleranceSchemes
                     p2 = part_int.GetPlaneFeature2();
                     if (p1.Feature != null && p2.Feature != null)
                     {
-                        if (subFeaturesCollected.Contains(p1.Feature) && subFeaturesCollected.Contains(p2.Feature))
+                        if (subFeaturesCollected.Contains(p1.Feature) && subFeaturesCollected.Contains(p2.Feature) && !subFeaturesCollected.Contains(part_feat))
                         {
                             subFeaturesCollected.Add(part_feat);
                         }
@@ -677,15 +677,15 @@ namespace MidaVex.GenerativeToleranceSchemes
                         GdtVerifiedFeature vnextY = _spv.SortedFeatures[sortedIndexS];
                         GdtAnnotationCollection anns1 =
                             CreateLocation(vnextY, subFeatDatums, null, null, false);
-                        // Unlike the X chain, the Y chain has no 45° direction filter. Every
-                        // dimension is forced onto yVector first, and then only its nominal and
-                        // self-reference are tested.
+                        // As in the X chain, only a dimension within 45° of yVector is kept and
+                        // snapped onto it.
                         foreach (GdtAnnotation ann1 in anns1)
                         {
                             GdtDistanceBetween dbetw = ann1 as GdtDistanceBetween;
-                            dbetw.SetDirectionVector(yVector);
-                            if (!nearestY.Equals(subFeaturesCollected[nextInd]) && dbetw.ComputeNominal() > epsilon)
+                            GeoUnitVector tryvect = GdtSinglePartToleranceVerification.DistanceBetweenDirectionVector(dbetw);
+                            if (!nearestY.Equals(subFeaturesCollected[nextInd]) && Math.Abs(tryvect.Dot(yVector)) >= cos45 && dbetw.ComputeNominal() > epsilon)
                             {
+                                dbetw.SetDirectionVector(yVector);
                                 annotations.Add(ann1);
                                 nearestY = subFeaturesCollected[nextInd];
                                 SetIntersectDists(nextInd, distToYPoints, subFeaturesCollected);
@@ -730,9 +730,10 @@ namespace MidaVex.GenerativeToleranceSchemes
                         foreach (GdtAnnotation ann1 in anns1)
                         {
                             GdtDistanceBetween dbetw = ann1 as GdtDistanceBetween;
-                            dbetw.SetDirectionVector(yVector);
-                            if (!nearestY.Equals(subFeaturesCollected[nextInd]) && dbetw.ComputeNominal() > epsilon)
+                            GeoUnitVector tryvect = GdtSinglePartToleranceVerification.DistanceBetweenDirectionVector(dbetw);
+                            if (!nearestY.Equals(subFeaturesCollected[nextInd]) && Math.Abs(tryvect.Dot(yVector)) >= cos45 && dbetw.ComputeNominal() > epsilon)
                             {
+                                dbetw.SetDirectionVector(yVector);
                                 annotations.Add(ann1);
                                 nearestY = subFeaturesCollected[nextInd];
                                 SetIntersectDists(nextInd, distToYNegPoints, subFeaturesCollected);

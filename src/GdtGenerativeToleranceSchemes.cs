@@ -520,10 +520,10 @@ namespace MidaVex.GenerativeToleranceSchemes
           GeoPoint botPoint = GeoPoint.Intersect(axisLine, bottom);
           if (topPoint != null && botPoint != null)
           {
-            // Apex-to-top distance times sin(half angle) is the radius at the top plane, so this
-            // is the diameter at the top times the axial length. Example: apex 10 from top, full
-            // angle 60 degrees, length 4 gives 10 * 0.5 * 2 * 4 = 40.
-            area = apex.Distance(topPoint) * Math.Sin(geoCone.FullAngle / 2) * 2 * topPoint.Distance(botPoint);
+            // Apex-to-top distance along the axis times tan(half angle) is the radius at the top
+            // plane, so this is the diameter at the top times the axial length. Example: apex 10
+            // from top, full angle 90 degrees, length 4 gives 10 * 1 * 2 * 4 = 80.
+            area = apex.Distance(topPoint) * Math.Tan(geoCone.FullAngle / 2) * 2 * topPoint.Distance(botPoint);
           }
         }
       }
@@ -543,7 +543,7 @@ namespace MidaVex.GenerativeToleranceSchemes
           GeoPoint botPoint = GeoPoint.Intersect(axisLine, bottom);
           if (topPoint != null && botPoint != null)
           {
-            area = apex.Distance(topPoint) * Math.Sin(geoCone.FullAngle / 2) * 2 * topPoint.Distance(botPoint);
+            area = apex.Distance(topPoint) * Math.Tan(geoCone.FullAngle / 2) * 2 * topPoint.Distance(botPoint);
           }
         }
       }

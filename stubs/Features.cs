@@ -530,5 +530,15 @@ namespace MidaVex.GdtAnalysis
         private GeoUnitVector _normal;
         public GeoUnitVector GetNomNormal() { return _normal; }
         public void SetNomNormal(GeoUnitVector normal) { _normal = normal; }
+        /// <summary>An extrude is measured along its normal from its first sub-feature.</summary>
+        internal override GdtDistanceBetweenOriginType OriginData(out GeoPoint origin, out GeoVector direction)
+        {
+            GeoVector v;
+            origin = null;
+            if (GetSubFeatures().Count > 0)
+                GetSubFeatures()[0].Feature.OriginData(out origin, out v);
+            direction = _normal == null ? null : new GeoVector(_normal.I, _normal.J, _normal.K);
+            return _normal == null ? GdtDistanceBetweenOriginType.DstBtwn_None : GdtDistanceBetweenOriginType.Plane;
+        }
     }
 }

@@ -146,6 +146,8 @@ namespace MidaVex.GdtAnalysisSupport
 
         private static Type[] SizeKinds(GdtFeature f)
         {
+            if (f is GdtPattern && ((GdtPattern)f).GetSubFeatures().Count > 0)
+                return SizeKinds(((GdtPattern)f).GetSubFeatures()[0].Feature);
             if (f is GdtSimpleCylinder || f is GdtSimpleCircle || f is GdtSimpleSphere || f is GdtSimpleTorus)
                 return new[] { typeof(GdtDiameter) };
             if (f is GdtSimpleCone)

@@ -1,4 +1,5 @@
 using MidaVex.GdtAnalysis;
+using MidaVex.Geometry;
 using Xunit;
 
 namespace MidaVex.GenerativeToleranceSchemes.Tests
@@ -19,6 +20,16 @@ namespace MidaVex.GenerativeToleranceSchemes.Tests
             GdtFeatureAttributes plane = new GdtFeatureAttributes(Build.Plane("P", 0, 0, 5, 0, 2, 0));
             Assert.Equal(GdtFeatureAttributes.GdtFeatureType.Plane, plane.Type);
             Assert.Equal((0.0, 1.0, 0.0), (plane.Normal.I, plane.Normal.J, plane.Normal.K));
+
+            // A compound hole whose bore has no end planes keeps the bore's point as its origin.
+            GdtCylinder bore = new GdtCylinder();
+            GeoCylinder g = new GeoCylinder();
+            g.XYZIJKR(3, 4, 0, 0, 0, 1, 1);
+            bore.SetNomCylinder(g);
+            GdtCompoundHole hole = new GdtCompoundHole();
+            hole.GetSubFeatures().Add(bore);
+            GeoPoint origin = new GdtFeatureAttributes(hole).Origin;
+            Assert.Equal((3.0, 4.0, 0.0), (origin.X, origin.Y, origin.Z));
 
             Assert.False(new GdtFeatureAttributes().SetAttributes(null));
         }

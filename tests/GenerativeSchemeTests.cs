@@ -1,7 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using MidaVex.GdtAnalysis;
 using MidaVex.GdtAnalysisSupport;
+using MidaVex.Geometry;
 using Xunit;
 
 namespace MidaVex.GenerativeToleranceSchemes.Tests
@@ -94,6 +96,71 @@ namespace MidaVex.GenerativeToleranceSchemes.Tests
             Assert.True(noSize.CreateTolerances());
             Assert.DoesNotContain(part2.Annotations.Cast<GdtAnnotation>(), a => a is GdtDimensionTolerance && !(a is GdtDistanceBetween));
             Assert.Single(On(part2, holes2[1]).OfType<GdtPosition>());
+        }
+
+        private static GdtGenerativeToleranceSchemes SchemeFor(GdtPart part, params GdtFeature[] tiers)
+        {
+            GdtGenerativeToleranceSchemes scheme = new GdtGenerativeToleranceSchemes { Part = part };
+            GdtAssemblyFeatures assy = new GdtAssemblyFeatures();
+            GdtFeatureCollection[] levels = { assy.PrimaryFeatures, assy.SecondaryFeatures, assy.TertiaryFeatures };
+            for (int i = 0; i < tiers.Length; i++)
+                levels[i].Add(tiers[i]);
+            scheme.AssemblyFeatures.Add(assy);
+            return scheme;
+        }
+
+        /// <summary>A plate of the block's planes and a circular pattern of six holes, the holes first.</summary>
+        private static GdtPart Plate(out GdtPlane[] block, out GdtPattern pattern)
+        {
+            GdtPart part = new GdtPart { Name = "Plate" };
+            GdtFeature[] holes = Enumerable.Range(0, 6).Select(i => (GdtFeature)Build.Hole("H" + i,
+                50 + 10 * Math.Cos(i * Math.PI / 3), 30 + 10 * Math.Sin(i * Math.PI / 3), 2, 20)).ToArray();
+            pattern = Build.Pattern(holes);
+            pattern.SetPatternType(GdtPattern.GdtPatternType.Circular_Pattern);
+            block = Build.Block();
+            foreach (GdtFeature f in holes.Concat(new GdtFeature[] { pattern }).Concat(block))
+                part.Features.Add(f);
+            return part;
+        }
+
+        [Fact]
+        public void ACircularPatternIsLocatedAsOne_AsSecondaryDatumItTakesTheSecondaryTolerance()
+        {
+            GdtPart part = Plate(out GdtPlane[] block, out GdtPattern pattern);
+            Assert.True(SchemeFor(part, block[0], block[1], block[2]).CreateTolerances());
+            Assert.Single(On(part, pattern).OfType<GdtDiameter>());
+            Assert.Single(On(part, pattern).OfType<GdtPosition>());
+
+            GdtPart part2 = Plate(out GdtPlane[] block2, out GdtPattern pattern2);
+            GdtGenerativeToleranceSchemes scheme = SchemeFor(part2, block2[0], pattern2);
+            Assert.True(scheme.CreateTolerances());
+            Assert.Equal(scheme.Rules.SecondaryFOSValue, On(part2, pattern2).OfType<GdtPosition>().Single().Tolerance);
+        }
+
+        [Fact]
+        public void ExtrudeChainLocatesItsHolesFromItsOwnPlanesAndFromEachOther()
+        {
+            GdtPart part = new GdtPart { Name = "Block" };
+            GdtPlane[] block = Build.Block();
+            foreach (GdtFeature f in block)
+                part.Features.Add(f);
+            GdtExtrude pocket = new GdtExtrude { Name = "Pocket" };
+            pocket.SetNomNormal(new GeoUnitVector(0, 0, 1));
+            GdtCylinder[] holes = { Build.Hole("H1", 30, 20, 3, 20), Build.Hole("H2", 60, 40, 3, 20) };
+            foreach (GdtFeature f in new GdtFeature[] { Build.Plane("PL", 10, 30, 10, -1, 0, 0), Build.Plane("PF", 50, 10, 10, 0, -1, 0), holes[0], holes[1] })
+            {
+                part.Features.Add(f);
+                pocket.GetSubFeatures().Add(f);
+            }
+            part.Features.Add(pocket);
+            GdtGenerativeToleranceSchemes scheme = SchemeFor(part, block[0], block[1], block[2]);
+            scheme.Rules.PlusMinusForLocation = true;
+            scheme.Rules.ExtrudeDimensioningType = GdtToleranceSchemeRules.DimensionType.Chain;
+            scheme.ToleranceExtrudeCylinders = true;
+            Assert.True(scheme.CreateTolerances());
+            string[] From(GdtFeature f) => On(part, f).OfType<GdtDistanceBetween>().Select(d => d.OriginFeature.Name + " " + d.ComputeNominal()).OrderBy(n => n).ToArray();
+            Assert.Equal(new[] { "PF 10", "PL 20" }, From(holes[0]));
+            Assert.Equal(new[] { "H1 20", "H1 30" }, From(holes[1]));
         }
     }
 }
