@@ -145,20 +145,18 @@ namespace MidaVex.GenerativeToleranceSchemes
 		}
 
 		/// <summary>
-		/// Rebuilds myCollection into an array of length Count + index. Its first entries are
-		/// copied in at the start, and then this collection is written starting at index,
-		/// overwriting them. Example: with index 2, myCollection holding 3 items and this holding
-		/// 4, the array has length 6. It holds myCollection[0], myCollection[1], then this[0]
-		/// through this[3], so myCollection[2] is lost. If myCollection holds more items than the
-		/// array length, SetValue throws.
+		/// Rebuilds myCollection with this collection inserted at index. Its entries before index
+		/// stay in front and the rest follow this collection. Example: with index 2, myCollection
+		/// holding 3 items and this holding 4, the result holds myCollection[0], myCollection[1],
+		/// this[0] through this[3], then myCollection[2].
 		/// </summary>
 		public void CopyTo(GdtAssemblyFeaturesCollection myCollection, int index)
 		{
 			Array myArray = 
-				Array.CreateInstance(typeof(GdtAssemblyFeatures), Count + index);
+				Array.CreateInstance(typeof(GdtAssemblyFeatures), Count + Math.Max(index, myCollection.Count));
 
 			for (int i = 0; i < myCollection.Count; i++)
-				myArray.SetValue(myCollection[i], i);
+				myArray.SetValue(myCollection[i], i < index ? i : i + Count);
 
 			this.List.CopyTo(myArray, index);
 

@@ -39,18 +39,18 @@ namespace MidaVex.GenerativeToleranceSchemes
         }
 
         /// <summary>
-        /// Rebuilds myCollection from a temporary array sized this.Count + index. Entries of
-        /// myCollection at positions below index are kept in front, and this collection's items are
-        /// written from position index onward. myCollection is cleared and refilled from that
-        /// array.
+        /// Rebuilds myCollection from a temporary array with this collection inserted at index.
+        /// Entries of myCollection at positions below index are kept in front, this collection's
+        /// items follow, then the rest of myCollection. myCollection is cleared and refilled from
+        /// that array.
         /// </summary>
         public void CopyTo(GdtBasicDimensionCollection myCollection, int index)
         {
                 System.Array temp = System.Array.CreateInstance
-                    (typeof(GdtBasicDimension),this.Count + index ); 
+                    (typeof(GdtBasicDimension),this.Count + System.Math.Max( index, myCollection.Count ) ); 
                 for ( int i = 0; i < myCollection.Count; i++ )
                 {
-                    temp.SetValue( myCollection[i], i );
+                    temp.SetValue( myCollection[i], i < index ? i : i + this.Count );
                 }
 
                 this.List.CopyTo(temp, index);

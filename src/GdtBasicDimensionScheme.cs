@@ -55,8 +55,8 @@ namespace MidaVex.GenerativeToleranceSchemes
 		private double epsilon = 0.0001;
 		private GdtBasicDimension.BasicDimensionType _dimType;
 		/// <summary>
-		/// Once set by a polar run, this stays true for later calls on the same instance, so
-		/// circular patterns keep taking the axis branch.
+		/// Set by a polar run, so circular patterns take the axis branch; each call starts with it
+		/// off.
 		/// </summary>
 		private bool _isPolarScheme = false;
 		private int _circularPatternMinimumHoles = 5;
@@ -115,6 +115,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 			bool ret = true;
 			_status = BasicDimensionSchemeStatus.Successful;
 			_dimType = type;
+			_isPolarScheme = false;
 			// Results from a previous call are discarded, so the collection only ever holds
 			// dimensions for the current annotation.
 			_basicDimensions.Clear();
@@ -516,7 +517,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 					double second_dim = GetDimension(_drfOrigin, pfeats[i], dir1);
 					if (Math.Abs(first_dim - second_dim) < epsilon)
 					{
-						AddBasicDimension(pfeats[i], attr.Origin, colDatums, dir1);
+						AddBasicDimension(pfeats[i], new GdtFeatureAttributes(pfeats[i]).Origin, colDatums, dir1);
 					}
 					else
 					{
@@ -580,7 +581,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 					// axis uses its own direction. Both legs of the angle then lie in the same
 					// measuring plane.
 					GeoUnitVector n1 = (prim_attr.Type == GdtFeatureAttributes.GdtFeatureType.Plane) ? prim_attr.Normal.Cross(UnitVector1) : prim_attr.Normal;
-					tol_normal = (attr.Type == GdtFeatureAttributes.GdtFeatureType.Plane) ? attr.Normal.Cross(UnitVector1) : attr.Normal;
+					tol_normal = (attr.Type == GdtFeatureAttributes.GdtFeatureType.Plane) ? attr.Normal.Cross(UnitVector1) : tol_normal;
 					double cosine = Math.Abs(n1.Dot(tol_normal));
 					// Only angles from about 10.7 to 89 degrees are dimensioned. Near-parallel and
 					// near-perpendicular relations are implied basics and get no angle.
@@ -598,10 +599,10 @@ namespace MidaVex.GenerativeToleranceSchemes
 					UnitVector2 = (attr.Normal.Cross(sec_attr.Normal));
 					// The secondary angle is skipped when its hinge is within about 10.7 degrees
 					// of the primary hinge, since it would repeat the same view.
-					if (UnitVector2.Dot(UnitVector1) < (1.0 - _cos89))
+					if (Math.Abs(UnitVector2.Dot(UnitVector1)) < (1.0 - _cos89))
 					{
 						GeoUnitVector n1 = (sec_attr.Type == GdtFeatureAttributes.GdtFeatureType.Plane) ? sec_attr.Normal.Cross(UnitVector2) : sec_attr.Normal;
-						tol_normal = (attr.Type == GdtFeatureAttributes.GdtFeatureType.Plane) ? attr.Normal.Cross(UnitVector2) : attr.Normal;
+						tol_normal = (attr.Type == GdtFeatureAttributes.GdtFeatureType.Plane) ? attr.Normal.Cross(UnitVector2) : tol_normal;
 
 						double cosine = Math.Abs(n1.Dot(tol_normal));
 						if (cosine > _cos89 && cosine < 1.0 - _cos89)
@@ -698,6 +699,11 @@ namespace MidaVex.GenerativeToleranceSchemes
 			bool[] parttwodefs = new bool[] { true, true, true, true, true, true };
 			bool[] parttwodefs_2 = new bool[] { true, true, true, true, true, true };
 			GeoVector planzonevector = null;
+			// The controls of a previous tolerance are dropped; each is set again below only when
+			// a datum tier controls that direction.
+			_xControl = null;
+			_yControl = null;
+			_zControl = null;
 			if (_annotation is GdtPosition)
 			{
 				GdtPosition gt = (GdtPosition)_annotation;
@@ -869,15 +875,15 @@ namespace MidaVex.GenerativeToleranceSchemes
 			{
 				if (datums.CommonDatumGroup.Count > 0)
 				{
-					// Takes the first group that has a resolved datum feature. The break leaves
-					// only the inner loop, so later groups can overwrite the choice.
+					// Takes the first resolved datum feature of a group. The break leaves only the
+					// inner loop, so later groups can overwrite the choice.
 					foreach (GdtCommonDatumGroup group in datums.CommonDatumGroup)
 					{
 						foreach (GdtAppliedDatum adat in group)
 						{
 							if (adat.Datum != null && adat.Datum.Feature != null)
 							{
-								from_feat = group[0].Datum.Feature;
+								from_feat = adat.Datum.Feature;
 								break;
 							}
 						}

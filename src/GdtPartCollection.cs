@@ -41,19 +41,18 @@ namespace MidaVex.GenerativeToleranceSchemes
 		{
 			// We should avoid all unnecessary copy operations, so we avoid setting 
 			//  myCollection.List = List;  because that will copy the entire list.
-			Array myArray = Array.CreateInstance(typeof(GdtPart), Count + index);
-			// Existing items of the target are placed first, at their own positions. The array has
-			// Count+index slots, so only the first index of them survive after the copy below.
+			Array myArray = Array.CreateInstance(typeof(GdtPart), Count + Math.Max(index, myCollection.Count));
+			// Existing items of the target below index keep their positions; the rest move past
+			// the Count slots left free for this collection.
 			for (int i=0; i<myCollection.Count; i++)
 			{
-				myArray.SetValue(myCollection[i], i);
+				myArray.SetValue(myCollection[i], i < index ? i : i + Count);
 			}
 
-			// This collection's items overwrite the array from position index onward. Target items
-			// at or beyond index are replaced.
+			// This collection's items fill the free slots from position index onward.
 			List.CopyTo(myArray, index);
-			// The target is rebuilt from the array. The result is its first index items followed
-			// by all items of this collection.
+			// The target is rebuilt from the array. The result is its first index items, all items
+			// of this collection, then the rest of its items.
 			myCollection.Clear();
 			for (int i=0; i<myArray.Length; i++)
 			{

@@ -57,19 +57,18 @@ namespace MidaVex.GenerativeToleranceSchemes
 		{
 			// We should avoid all unnecessary copy operations, so we avoid setting 
 			//  myCollection.List = List;  because that will copy the entire list.
-			Array myArray = Array.CreateInstance(typeof(GdtPatternDimension), Count + index);
-			// Existing target items fill the front of the array, and positions from index onward
-			// are then overwritten by this collection's items.
+			Array myArray = Array.CreateInstance(typeof(GdtPatternDimension), Count + Math.Max(index, myCollection.Count));
+			// Existing target items below index fill the front of the array, and the rest move
+			// past the Count positions left free from index onward.
 			for (int i = 0; i < myCollection.Count; i++)
 			{
-				myArray.SetValue(myCollection[i], i);
+				myArray.SetValue(myCollection[i], i < index ? i : i + Count);
 			}
 
-			// List.CopyTo writes all of this collection starting at index. The array was sized
-			// Count+index for exactly that.
+			// List.CopyTo writes all of this collection into the free positions from index.
 			List.CopyTo(myArray, index);
-			// The target is cleared and refilled, so it ends with its first index items followed
-			// by this collection's items.
+			// The target is cleared and refilled, so it ends with its first index items, this
+			// collection's items, then the rest of its items.
 			myCollection.Clear();
 			for (int i = 0; i < myArray.Length; i++)
 			{

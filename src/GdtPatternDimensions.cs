@@ -91,9 +91,9 @@ namespace MidaVex.GenerativeToleranceSchemes
 		/// </summary>
 		public bool CreateDimensions(GdtDistanceBetween distb)
 		{
-			// _status is only written on failure. On success it keeps its earlier value, which is
-			// Successful (0) on a new instance.
+			// _status starts at Successful and is only written again on failure.
 			bool success=true;
+			_status=PatternDimensionsStatus.Successful;
 			// Each call replaces the collection, so dimensions from a previous call are dropped
 			// even if this call fails.
 			_dimensions=new GdtPatternDimensionCollection();
@@ -175,6 +175,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 				{
 					// Features to be toleranced are invalid					
 					_status=PatternDimensionsStatus.InvalidToleranceFeature;
+					success=false;
 				}
 			}
 			else

@@ -24,6 +24,15 @@ namespace MidaVex.GenerativeToleranceSchemes.Tests
             Assert.False(parallel.IsValid());
             // The check leaves no datum behind on the features.
             Assert.Equal(0, b[0].GetAppliedAnnotations().Count);
+
+            // Copying into a longer collection inserts at the index and keeps what was there.
+            GdtAssemblyFeaturesCollection methods = new GdtAssemblyFeaturesCollection();
+            methods.Add(assy);
+            GdtAssemblyFeaturesCollection target = new GdtAssemblyFeaturesCollection();
+            target.Add(parallel);
+            target.Add(parallel);
+            methods.CopyTo(target, 0);
+            Assert.Equal(new[] { assy, parallel, parallel }, target.Cast<GdtAssemblyFeatures>());
         }
     }
 
@@ -52,6 +61,19 @@ namespace MidaVex.GenerativeToleranceSchemes.Tests
                 .Where(d => d.DatumFeature == b[2]).Select(d => Math.Round(d.BasicDimension, 6)).OrderBy(v => v).ToArray();
             Assert.Equal(new[] { 20.0, 70.0 }, fromB);
             Assert.Equal(new[] { 15.0, 45.0 }, fromC);
+
+            // Copied twice into one collection, the second time at 1: all eight are kept.
+            GdtBasicDimensionCollection all = new GdtBasicDimensionCollection();
+            scheme.BasicDimensions.CopyTo(all, 0);
+            scheme.BasicDimensions.CopyTo(all, 1);
+            Assert.Equal(8, all.Count);
+            Assert.Same(scheme.BasicDimensions[3], all[7]);
+
+            // The same scheme on a tolerance that only A locates has no datum to measure x or y from.
+            GdtPosition onlyA = new GdtPosition { Feature = Build.Hole("H3", 40, 30, 3, 20), Tolerance = 0.1 };
+            onlyA.SetPrimaryDatums(Build.Datums(b[0]));
+            Assert.True(scheme.CreateBasicDimensions(onlyA));
+            Assert.Empty(scheme.BasicDimensions);
         }
 
         [Fact]
@@ -95,9 +117,18 @@ namespace MidaVex.GenerativeToleranceSchemes.Tests
             Assert.Equal(2, pd.Dimensions.Count);
             Assert.Equal(new[] { 20.0, 70.0 }, new[] { pd.Dimensions[0].Dimension, pd.Dimensions[1].Dimension }.OrderBy(v => v));
 
+            GdtPatternDimensionCollection all = new GdtPatternDimensionCollection();
+            pd.Dimensions.CopyTo(all, 0);
+            pd.Dimensions.CopyTo(all, 1);
+            Assert.Equal(new[] { pd.Dimensions[0], pd.Dimensions[0], pd.Dimensions[1], pd.Dimensions[1] }, new[] { all[0], all[1], all[2], all[3] });
+
             GdtPatternDimensions none = new GdtPatternDimensions();
             Assert.False(none.CreateDimensions(null));
             Assert.Equal(GdtPatternDimensions.PatternDimensionsStatus.NullTolerance, none.Status);
+            // A single hole is no pattern: the call fails and says why.
+            db.Feature = Build.Hole("H3", 40, 30, 3, 20);
+            Assert.False(none.CreateDimensions(db));
+            Assert.Equal(GdtPatternDimensions.PatternDimensionsStatus.InvalidToleranceFeature, none.Status);
         }
     }
 
@@ -112,6 +143,13 @@ namespace MidaVex.GenerativeToleranceSchemes.Tests
             parts.Add(bracket);
             Assert.Same(bracket, parts["Bracket"]);
             Assert.Throws<IndexOutOfRangeException>(() => parts["Shaft"]);
+
+            GdtPartCollection target = new GdtPartCollection();
+            target.Add(new GdtPart { Name = "Shaft" });
+            target.Add(new GdtPart { Name = "Hub" });
+            target.Add(new GdtPart { Name = "Pin" });
+            parts.CopyTo(target, 1);
+            Assert.Equal(new[] { "Shaft", "Plate", "Bracket", "Hub", "Pin" }, Enumerable.Range(0, target.Count).Select(i => target[i].Name));
         }
     }
 }
