@@ -123,10 +123,10 @@ namespace MidaVex.GenerativeToleranceSchemes
         {
             int ctr = 0;
             GeoPoint center = new GeoPoint(Arc.X, Arc.Y, Arc.Z);
-            // A null projection is treated as a line through the centre and adds no crossings.
-            GeoPoint pointProj = GeoPoint.Project(center, directedLine);
+            // A null projection is a line through the centre, so the centre is its foot point.
+            GeoPoint pointProj = GeoPoint.Project(center, directedLine) ?? center;
 
-            if (pointProj != null) //line doesn't pass through center of circle
+            if (pointProj != null) //the foot point, the centre itself for a line through it
             {
                 double centerDis = pointProj.Distance(center);
                 if (centerDis <= Arc.R)
@@ -145,8 +145,9 @@ namespace MidaVex.GenerativeToleranceSchemes
                     {
                         double pt1Angle = CalculateRotationAngle(firstPt);
                         // A hit counts only if its sweep angle from the start is less than the
-                        // arc's total sweep, meaning it falls on the drawn part of the circle.
-                        ctr += (pt1Angle < rotAngle) ? 1 : 0;
+                        // arc's total sweep, meaning it falls on the drawn part of the circle. On a
+                        // full circle (2 pi) every hit counts.
+                        ctr += (pt1Angle < rotAngle || rotAngle >= 2.0 * Math.PI) ? 1 : 0;
                     }
                     GeoPoint secondPt = new GeoPoint(pointProj.X + directedLine.I * ((-1.0) * pointProjRadiusDif), pointProj.Y + directedLine.J * ((-1.0) * pointProjRadiusDif), pointProj.Z + directedLine.K * ((-1.0) * pointProjRadiusDif));;
                     GeoVector f2 = new GeoVector(secondPt.X - directedLine.X, secondPt.Y - directedLine.Y, secondPt.Z - directedLine.Z);
@@ -154,7 +155,7 @@ namespace MidaVex.GenerativeToleranceSchemes
                     if (f2.Dot(lDir) > 0)
                     {
                         double pt2Angle = CalculateRotationAngle(secondPt);
-                        ctr += (pt2Angle < rotAngle) ? 1 : 0;
+                        ctr += (pt2Angle < rotAngle || rotAngle >= 2.0 * Math.PI) ? 1 : 0;
                     }
                 }
             }

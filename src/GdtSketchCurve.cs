@@ -73,7 +73,7 @@ namespace MidaVex.GenerativeToleranceSchemes
                         // point i and is excluded, so a vertex shared by two segments is counted
                         // only through the segment it ends.
                         if (prj > 0 && prj <= persDist)
-                            nInt = 1;
+                            nInt++;
                     }
                 }
             }

@@ -212,9 +212,10 @@ namespace MidaVex.GenerativeToleranceSchemes
                 feature.Name = Id.ToString();
                 feature.Tag = Id;
                 GeoPoint vertex = GeoPoint.Intersect(revolveAxis.Line, this.Line);
-                // The value passed is twice the angle between the line and the axis, as the cone's
-                // full included angle. For example, dp = cos 30 degrees gives 60 degrees.
-                cone.XYZIJKA(vertex.X, vertex.Y, vertex.Z, this.Line.I, this.Line.J, this.Line.K, Math.Acos(dp) * 2.0);
+                // The cone runs along the revolve axis. The value passed is twice the angle between
+                // the line and the axis, as the cone's full included angle. For example, dp = cos
+                // 30 degrees gives 60 degrees.
+                cone.XYZIJKA(vertex.X, vertex.Y, vertex.Z, revolveAxis.Line.I, revolveAxis.Line.J, revolveAxis.Line.K, Math.Acos(dp) * 2.0);
 
                 if ((((inCtr % 2) == 0) && isOuterLoop) || (((inCtr % 2) == 1) && !isOuterLoop))
                     feature.IsInner = false;

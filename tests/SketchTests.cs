@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using MidaVex.GdtAnalysis;
@@ -13,6 +14,11 @@ namespace MidaVex.GenerativeToleranceSchemes.Tests
         private static GdtSketchLine Line(double x1, double y1, double x2, double y2)
         {
             return new GdtSketchLine(x1, y1, 0, x2, y2, 0) { Id = ++_id };
+        }
+
+        private static GdtSketchArc Arc(double cx, double cy, double r, double x1, double y1, double x2, double y2)
+        {
+            return new GdtSketchArc(cx, cy, 0, 0, 0, 1, r, new GeoPoint(x1, y1, 0), new GeoPoint(x2, y2, 0), true) { Id = ++_id };
         }
 
         private static List<GdtSketchLine> Loop(GdtSketchToleranceSchemes sketch, bool outer, params double[] xy)
@@ -73,7 +79,8 @@ namespace MidaVex.GenerativeToleranceSchemes.Tests
             Assert.Contains(list, a => a is GdtWithDatums && !(a is GdtDatum) && a.Feature == small);
             // The datum axis B stands square to the end face A: it is only oriented to it.
             Assert.Contains(list, a => a is GdtPerpendicularity && sketch.GetSketchObject(a.Feature, null) == p[5]);
-            Assert.Contains(list, a => a.Feature is GdtCone);
+            // The chamfer's cone runs along the revolve axis.
+            Assert.Equal(1, Math.Abs(list.Select(a => a.Feature).OfType<GdtCone>().First().GetNomCone().I), 9);
             Assert.Contains(list, a => a.Feature is GdtPlane && sketch.GetSketchObject(a.Feature, null) == p[1]);
         }
 
@@ -102,6 +109,34 @@ namespace MidaVex.GenerativeToleranceSchemes.Tests
                 Assert.Equal(new GdtSketchObject[] { sketch.SketchPlane, outer[4], outer[0] }, datums.Select(d => sketch.GetSketchObject(d.Feature, null)));
                 Assert.Equal(100, ((GdtPlane)datums[2].Feature).NomLength, 9);
             }
+
+            // A round end drawn as two quarter arcs, the first of them datum B, keeps datum B.
+            GdtSketchToleranceSchemes round = new GdtSketchToleranceSchemes { SketchUsage = GdtSketchUsageType.Extrude };
+            int loop = round.AddLoop(true);
+            GdtSketchArc quarter = Arc(60, 20, 20, 60, 0, 80, 20);
+            foreach (GdtSketchObject so in new GdtSketchObject[] { Line(0, 0, 60, 0), quarter, Arc(60, 20, 20, 80, 20, 60, 40), Line(60, 40, 0, 40), Line(0, 40, 0, 0) })
+                round.AddEntityToLoop(loop, so);
+            var roundDatums = round.CreateTolerances(round.SketchPlane, quarter, null).Cast<GdtAnnotation>().OfType<GdtDatum>();
+            Assert.Equal(new GdtSketchObject[] { round.SketchPlane, quarter }, roundDatums.Select(d => round.GetSketchObject(d.Feature, null)));
+        }
+
+        [Fact]
+        public void AFaceWhoseRayCrossesACurveTwiceStillFacesOutOfTheMaterial()
+        {
+            GdtSketchToleranceSchemes sketch = new GdtSketchToleranceSchemes { SketchUsage = GdtSketchUsageType.Extrude };
+            // Drawn clockwise: a block with a slot cut in from the right by a curve, so the ray from
+            // the bottom edge up through the material crosses the curve twice and the top edge once.
+            int loop = sketch.AddLoop(true);
+            GdtSketchLine bottom = Line(100, 0, 0, 0);
+            GdtSketchCurve slot = new GdtSketchCurve { Id = ++_id };
+            double[] xy = { 100, 60, 100, 40, 30, 40, 30, 20, 100, 20, 100, 0 };
+            for (int i = 0; i < xy.Length; i += 2)
+                slot.TesselationPoints.Add(new GeoPoint(xy[i], xy[i + 1], 0));
+            foreach (GdtSketchObject so in new GdtSketchObject[] { bottom, Line(0, 0, 0, 60), Line(0, 60, 100, 60), slot })
+                sketch.AddEntityToLoop(loop, so);
+            GdtAnnotationCollection annos = sketch.CreateTolerances(sketch.SketchPlane, bottom, null);
+            GdtFeature face = annos.Cast<GdtAnnotation>().OfType<GdtDatum>().Single(d => sketch.GetSketchObject(d.Feature, null) == bottom).Feature;
+            Assert.Equal(-1.0, ((GdtPlane)face).GetNomPlane().J, 9);
         }
     }
 }
