@@ -19,13 +19,7 @@ namespace MidaVex.GenerativeToleranceSchemes.Tests
                 part.Features.Add(f);
             foreach (GdtFeature f in holes)
                 part.Features.Add(f);
-            GdtGenerativeToleranceSchemes scheme = new GdtGenerativeToleranceSchemes { Part = part };
-            GdtAssemblyFeatures assy = new GdtAssemblyFeatures();
-            assy.PrimaryFeatures.Add(block[0]);
-            assy.SecondaryFeatures.Add(block[1]);
-            assy.TertiaryFeatures.Add(block[2]);
-            scheme.AssemblyFeatures.Add(assy);
-            return scheme;
+            return SchemeFor(part, block[0], block[1], block[2]);
         }
 
         internal static List<GdtAnnotation> On(GdtPart part, GdtFeature f)
