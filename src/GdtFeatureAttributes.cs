@@ -144,10 +144,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 				            GeoLine line = new GeoLine();
 				            line.XYZIJK( geoCyl.X, geoCyl.Y, geoCyl.Z, geoCyl.I, geoCyl.J, geoCyl.K );
 
-						    GeoPlane pln = new GeoPlane();
-
-
-						    pln = cyl.GetNomTop();
+						    GeoPlane pln = cyl.GetNomTop();
 				            _top = GeoPoint.Intersect( line, pln);
 						_topVector = new GeoUnitVector(pln.I, pln.J, pln.K);
 						    pln = cyl.GetNomBottom();
@@ -237,8 +234,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 							// K direction, the same construction used for cylinders.
 							line.XYZIJK( geoClosedSlot.X, geoClosedSlot.Y, geoClosedSlot.Z, geoClosedSlot.I, geoClosedSlot.J, geoClosedSlot.K );
 
-							GeoPlane pln = new GeoPlane();
-							pln = slot.GetNomTop();
+							GeoPlane pln = slot.GetNomTop();
 							this._top = GeoPoint.Intersect( line, pln );
 							this._topVector = new GeoUnitVector( pln.I, pln.J, pln.K );
 							pln = slot.GetNomBottom();
@@ -259,9 +255,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 							GeoLine line = new GeoLine();
 							line.XYZIJK( geoClosedSlot.X, geoClosedSlot.Y, geoClosedSlot.Z, geoClosedSlot.I, geoClosedSlot.J, geoClosedSlot.K );
 
-							GeoPlane pln = new GeoPlane();
-
-							pln = slot.GetNomTop();
+							GeoPlane pln = slot.GetNomTop();
 							this._top = GeoPoint.Intersect( line, pln );
 							this._topVector = new GeoUnitVector( pln.I, pln.J, pln.K );
 							pln = slot.GetNomBottom();
@@ -291,10 +285,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 				            GeoLine line = new GeoLine();
 				            line.XYZIJK( geoCone.X, geoCone.Y, geoCone.Z, geoCone.I, geoCone.J, geoCone.K );
 
-						    GeoPlane pln = new GeoPlane();
-
-
-						    pln = cone.GetNomTop();
+						    GeoPlane pln = cone.GetNomTop();
 				            _top = GeoPoint.Intersect( line, pln);
 						    _topVector = new GeoUnitVector(pln.I, pln.J, pln.K);
 						    pln = cone.GetNomBottom();

@@ -1151,11 +1151,11 @@ int index = -1;
 
 // A tangency links two features; the partner is whichever side is not this feature, and it is
 // skipped when it is not in the sorted collection.
-if ( ! sorted[ii].Feature.Equals( ((GdtAnnotation)tgc_ftr).Feature))
+if ( ! sorted[ii].Feature.Equals( tgc_ftr.Feature))
 
 {
 
-index = sorted.IndexOf( ((GdtAnnotation)tgc_ftr).Feature);
+index = sorted.IndexOf( tgc_ftr.Feature);
 
 }
 
@@ -1190,7 +1190,7 @@ else if ( sorted[ii].Feature is GdtExtrude)
 
 {
 
-foreach ( GdtAppliedFeature subFtr in (GdtAppliedFeatureCollection)((GdtExtrude)sorted[ii].Feature).GetSubFeatures())
+foreach ( GdtAppliedFeature subFtr in ((GdtExtrude)sorted[ii].Feature).GetSubFeatures())
 
 {
 
@@ -1282,7 +1282,7 @@ else if ( sorted[ii].Feature is GdtPattern)
 
 {
 
-foreach ( GdtAppliedFeature subFtr in (GdtAppliedFeatureCollection)((GdtPattern)sorted[ii].Feature).GetSubFeatures())
+foreach ( GdtAppliedFeature subFtr in ((GdtPattern)sorted[ii].Feature).GetSubFeatures())
 
 {
 

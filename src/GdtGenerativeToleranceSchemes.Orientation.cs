@@ -714,7 +714,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 				{
 					if (c1[i].Feature is GdtCylinder)
 					{
-						GeoCylinder cylinder = ((GdtSimpleCylinder)((GdtCylinder)c1[i].Feature)).GetNomCylinder();
+						GeoCylinder cylinder = ((GdtSimpleCylinder)c1[i].Feature).GetNomCylinder();
 						if (cylinder.R < minSize)
 						{
 							minSize = cylinder.R;

@@ -137,8 +137,8 @@ namespace MidaVex.GenerativeToleranceSchemes
 				GdtPoint c1 = feat1 as GdtPoint;
 				GdtPoint c2 = feat2 as GdtPoint;
 
-				GeoVector gc1 = ((GdtSimplePoint)c1).GetNomVector();
-				GeoVector gc2 = ((GdtSimplePoint)c2).GetNomVector();
+				GeoVector gc1 = c1.GetNomVector();
+				GeoVector gc2 = c2.GetNomVector();
 
 				// Points carry no orientation, so they always pass. The vectors fetched above are
 				// not used in the result.
@@ -265,7 +265,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 					if(chcol1[i].Feature is GdtCylinder) // should always be true... but safety check
 					{
 						GdtCylinder tcyl = chcol1[i].Feature as GdtCylinder;
-						GeoCylinder gcyl = ((GdtSimpleCylinder)tcyl).GetNomCylinder();
+						GeoCylinder gcyl = tcyl.GetNomCylinder();
 						// Strict comparison keeps the first of equal smallest radii.
 						if(gcyl.R < radius)
 						{
@@ -283,8 +283,8 @@ namespace MidaVex.GenerativeToleranceSchemes
 					GdtCylinder cyl2 = ((feat2 as GdtCompoundHole).GetSubFeatures()[index].Feature) as GdtCylinder;
 					if(cyl2 != null) // should always be true... but safety check
 					{
-						GeoCylinder gc1 = ((GdtSimpleCylinder)cyl).GetNomCylinder();
-						GeoCylinder gc2 = ((GdtSimpleCylinder)cyl2).GetNomCylinder();
+						GeoCylinder gc1 = cyl.GetNomCylinder();
+						GeoCylinder gc2 = cyl2.GetNomCylinder();
 
 						GeoUnitVector u1 = new GeoUnitVector(gc1.I, gc1.J, gc1.K);
 						GeoUnitVector u2 = new GeoUnitVector(gc2.I, gc2.J, gc2.K);
