@@ -1,5 +1,4 @@
 using System;
-//----------
 using MidaVex.GdtAnalysis;
 using MidaVex.GdtAnalysisSupport;
 
@@ -8,7 +7,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 {
 	public partial class GdtGenerativeToleranceSchemes
 	{
-		#region Tests
+		#region Datum Cases
 		/// <summary>
 		/// Each DatumCase method applies one datum setup: a primary form tolerance first, then
 		/// location or orientation tolerances for the later datums. The tertiaryParallel and

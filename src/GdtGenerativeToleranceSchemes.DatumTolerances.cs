@@ -55,8 +55,8 @@ namespace MidaVex.GenerativeToleranceSchemes {
 						// The null test is redundant because gfc was created just above. An empty
 						// pattern leaves the datums as they are.
 						if (gfc != null && gfc.Count > 0) {
-							bool yep = true;
-							for (int i=0;yep && i<gfc.Count;i++) {
+							bool excess = true;
+							for (int i=0;excess && i<gfc.Count;i++) {
 								// p1 and v1 are reused for each member, so after the loop they
 								// hold the last member's data, not the annotated feature's.
 								dboT = gfc[i].DistanceBetweenOriginData(GdtActualNominal._ACTUAL, p1, v1);
@@ -64,14 +64,14 @@ namespace MidaVex.GenerativeToleranceSchemes {
 									GeoLine axis = new GeoLine();
 									axis.XYZIJK(p1.X,p1.Y,p1.Z,v1.I,v1.J,v1.K);
 									if (axis.Distance(p3) > 0.00001) {
-										yep = false;
+										excess = false;
 									}
 								}
 								else {
-									yep = false;
+									excess = false;
 								}
 							}
-							if (yep) {
+							if (excess) {
 								gwd.SetTertiaryDatums(null);
 							}
 						}
@@ -82,22 +82,22 @@ namespace MidaVex.GenerativeToleranceSchemes {
 						GdtFeatureCollection gfc = new GdtFeatureCollection();
 						this.ExpandPattern(anno.Feature as GdtPattern,gfc);
 						if (gfc != null && gfc.Count > 0) {
-							bool yep = true;
-							for (int i=0;yep && i<gfc.Count;i++) {
+							bool excess = true;
+							for (int i=0;excess && i<gfc.Count;i++) {
 								dboT = gfc[i].DistanceBetweenOriginData(GdtActualNominal._ACTUAL, p1, v1);
 								if (dboT == GdtFeature.GdtDistanceBetweenOriginType.DBO_POINT_POINT) {
 									// If v2 and v3 are parallel, the cross product is degenerate;
 									// what Cross returns then depends on GeoUnitVector.
 									GeoUnitVector plane = v2.Cross(v3);
 									if (Math.Abs(v1.Dot(plane)) >= cos89) {
-										yep = false;
+										excess = false;
 									}
 								}
 								else {
-									yep = false;
+									excess = false;
 								}
 							}
-							if (yep) {
+							if (excess) {
 								gwd.SetTertiaryDatums(null);
 							}
 						}
@@ -114,17 +114,17 @@ namespace MidaVex.GenerativeToleranceSchemes {
 							gfc.Add(anno.Feature);
 						}
 						if (gfc != null && gfc.Count > 0) {
-							bool yep = true;
-							for (int i=0;yep && i<gfc.Count;i++) {
+							bool excess = true;
+							for (int i=0;excess && i<gfc.Count;i++) {
 								dboT = gfc[i].DistanceBetweenOriginData(GdtActualNominal._ACTUAL, p1, v1);
 								GeoLine axis = new GeoLine();
 								axis.XYZIJK(p1.X,p1.Y,p1.Z,v1.I,v1.J,v1.K);
 								if (dboT != GdtFeature.GdtDistanceBetweenOriginType.DBO_POINT_LINE ||
 									!(Math.Abs(v2.Dot(v1)) > cos1)) {
-									yep = false;
+									excess = false;
 								}
 							}
-							if (yep) {
+							if (excess) {
 								gwd.SetSecondaryDatums(null);
 							}
 						}
@@ -149,27 +149,27 @@ namespace MidaVex.GenerativeToleranceSchemes {
 					// nothing.
 					if (gfc != null && gfc.Count > 0 &&
 						dboP == GdtFeature.GdtDistanceBetweenOriginType.DBO_POINT_LINE)	{
-						bool yep = true;
-						for (int i=0;yep && i<gfc.Count;i++) {
+						bool excess = true;
+						for (int i=0;excess && i<gfc.Count;i++) {
 							GdtFeature.GdtDistanceBetweenOriginType dboS = gfc[i].DistanceBetweenOriginData(GdtActualNominal._ACTUAL, p3, v3);
 							GeoLine axis = new GeoLine();
 							axis.XYZIJK(p3.X,p3.Y,p3.Z,v3.I,v3.J,v3.K);
 							if (dboS != GdtFeature.GdtDistanceBetweenOriginType.DBO_POINT_LINE ||
 								!(Math.Abs(v2.Dot(v3)) > cos1) ||
 								!(axis.Distance(p2) < 0.00001)) {
-								yep = false;
+								excess = false;
 							}
 						}
-						if (yep) {
+						if (excess) {
 							gwd.SetSecondaryDatums(null);
 							gwd.SetTertiaryDatums(null);
 						}
 					}
 				}
 				// For runouts, when every primary datum is axial, the secondary and tertiary are
-				// cleared. With zero primaries yep stays true, so they are cleared anyway.
+				// cleared. With zero primaries excess stays true, so they are cleared anyway.
 				if (anno is GdtTotalRunout || anno is GdtCircularRunout) {
-					bool yep = true;
+					bool excess = true;
 					GeoPoint				p1;
 					GeoUnitVector			v1;
 					GdtFeature.GdtDistanceBetweenOriginType	dbo;
@@ -178,10 +178,10 @@ namespace MidaVex.GenerativeToleranceSchemes {
 					for (int i=0;i<countPrimary;i++) {
 						dbo = primary[i].Datum.Feature.DistanceBetweenOriginData(GdtActualNominal._ACTUAL, p1, v1);
 						if (dbo != GdtFeature.GdtDistanceBetweenOriginType.DBO_POINT_LINE) {
-							yep = false;
+							excess = false;
 						}
 					}
-					if (yep) {
+					if (excess) {
 						gwd.SetSecondaryDatums(null);
 						gwd.SetTertiaryDatums(null);
 					}
@@ -211,20 +211,20 @@ namespace MidaVex.GenerativeToleranceSchemes {
 		/// its sub-features are, checked recursively through a temporary datum.
 		/// </summary>
 		private bool IsPrimaryAxial(GdtAppliedDatumCollection pri) {
-			bool yep = false;
+			bool axial = false;
 			if (pri != null && pri.Count > 0) {
-				yep = true;
-				for (int i=0;yep && i<pri.Count;i++) {
+				axial = true;
+				for (int i=0;axial && i<pri.Count;i++) {
 					GeoUnitVector	v1			= new GeoUnitVector();
 					if (pri[i].Datum.Feature.AngleBetweenOriginData(GdtActualNominal._ACTUAL,v1) != GdtFeature.GdtAngleBetweenOriginType.EUSIN_ACTUAL) {
 						if (pri[i].Datum.Feature is GdtPattern) {
 							GdtAppliedFeatureCollection afc = (pri[i].Datum.Feature as GdtPattern).GetSubFeatures();
-							for (int j=0;yep && j<afc.Count;j++) {
+							for (int j=0;axial && j<afc.Count;j++) {
 								GdtAppliedDatumCollection	pri2	= new GdtAppliedDatumCollection();
 								GdtDatum					d		= new GdtDatum();
 								d.Feature = afc[j].Feature;
 								pri2.Add(new GdtAppliedDatum(d,GdtMCM.NONE_APPLIES));
-								yep = this.IsPrimaryAxial(pri2);
+								axial = this.IsPrimaryAxial(pri2);
 								// The temporary datum's feature is detached before release so that
 								// releasing d does not affect the real sub-feature.
 								d.Feature = null;
@@ -232,12 +232,12 @@ namespace MidaVex.GenerativeToleranceSchemes {
 							}
 						}
 						else {
-							yep = false;
+							axial = false;
 						}
 					}
 				}
 			}
-			return(yep);
+			return(axial);
 		}
 
 		private void FindAllDatums() {
@@ -255,10 +255,10 @@ namespace MidaVex.GenerativeToleranceSchemes {
 		/// </summary>
 		private GdtDatum IsFeatureAlreadyDatum(GdtFeature feat) {
 			GdtDatum				result	= null;
-			GdtObjectCollection		areAll	= feat.GetAppliedAnnotations();
-			for (int i=0;result == null && i<areAll.Count;i++) {
-				if (areAll[i] is GdtDatum) {
-					result = areAll[i] as GdtDatum;
+			GdtObjectCollection		applied	= feat.GetAppliedAnnotations();
+			for (int i=0;result == null && i<applied.Count;i++) {
+				if (applied[i] is GdtDatum) {
+					result = applied[i] as GdtDatum;
 				}
 			}
 			return(result);
@@ -280,11 +280,11 @@ namespace MidaVex.GenerativeToleranceSchemes {
 		}
 
 		private bool IsAssemblyMethodValid(GdtAssemblyFeatures assy) {
-			bool yep = false;
+			bool valid = false;
 			if (assy != null) {
-				yep = assy.IsValid();
+				valid = assy.IsValid();
 			}
-			return(yep);
+			return(valid);
 		}
 
 		/// <summary>

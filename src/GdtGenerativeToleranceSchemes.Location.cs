@@ -1176,42 +1176,42 @@ namespace MidaVex.GenerativeToleranceSchemes
                     {
                         if (Rules.CompositeProfile)
                         {
-                            GdtCompositeSurfaceProfile on = new GdtCompositeSurfaceProfile();
-                            on.Feature = feat;
-                            on.Tolerance = Rules.SurfaceProfileLocationTolerance;
+                            GdtCompositeSurfaceProfile profile = new GdtCompositeSurfaceProfile();
+                            profile.Feature = feat;
+                            profile.Tolerance = Rules.SurfaceProfileLocationTolerance;
                             // The outer value is half the total, which splits the profile zone
                             // equally about the surface. For example, a tolerance of 0.2 gives an
                             // outer value of 0.1.
-                            on.OuterToleranceValue = Rules.SurfaceProfileLocationTolerance / 2.0;
-                            on.SetPrimaryDatums(pri);
-                            on.SetSecondaryDatums(sec);
-                            on.SetTertiaryDatums(ter);
+                            profile.OuterToleranceValue = Rules.SurfaceProfileLocationTolerance / 2.0;
+                            profile.SetPrimaryDatums(pri);
+                            profile.SetSecondaryDatums(sec);
+                            profile.SetTertiaryDatums(ter);
                             // Only the primary datum is repeated in the lower tier. The lower tier
                             // therefore refines form and orientation against the primary datum
                             // without the full location frame.
-                            on.PrimaryInLowerTier = true;
-                            on.SecondaryInLowerTier = false;
-                            on.TertiaryInLowerTier = false;
-                            on.ToleranceLowerTier = Rules.SurfaceProfileLocationLowerTierTolerance;
+                            profile.PrimaryInLowerTier = true;
+                            profile.SecondaryInLowerTier = false;
+                            profile.TertiaryInLowerTier = false;
+                            profile.ToleranceLowerTier = Rules.SurfaceProfileLocationLowerTierTolerance;
                             // The lower tier also splits equally. For example, 0.05 gives 0.025.
-                            on.OuterToleranceValueLowerTier = on.ToleranceLowerTier / 2;
+                            profile.OuterToleranceValueLowerTier = profile.ToleranceLowerTier / 2;
                             GdtAnnotationCollection annot3 = new GdtAnnotationCollection();
-                            annot3.Add(on);
+                            annot3.Add(profile);
                             gdtPosition.SetPrimaryDatums(new GdtAppliedDatumCollection());
                             gdtPosition.SetSecondaryDatums(new GdtAppliedDatumCollection());
                             gdtPosition.SetTertiaryDatums(new GdtAppliedDatumCollection());
                             GdtPart.ReleaseGdtObject(gdtPosition);
                             return annot3;
                         }
-                        GdtSurfaceProfile on2 = new GdtSurfaceProfile();
-                        on2.Feature = feat;
-                        on2.Tolerance = Rules.SurfaceProfileLocationTolerance;
-                        on2.OuterToleranceValue = on2.Tolerance / 2.0;
-                        on2.SetPrimaryDatums(pri);
-                        on2.SetSecondaryDatums(sec);
-                        on2.SetTertiaryDatums(ter);
+                        GdtSurfaceProfile profile2 = new GdtSurfaceProfile();
+                        profile2.Feature = feat;
+                        profile2.Tolerance = Rules.SurfaceProfileLocationTolerance;
+                        profile2.OuterToleranceValue = profile2.Tolerance / 2.0;
+                        profile2.SetPrimaryDatums(pri);
+                        profile2.SetSecondaryDatums(sec);
+                        profile2.SetTertiaryDatums(ter);
                         GdtAnnotationCollection annot4 = new GdtAnnotationCollection();
-                        annot4.Add(on2);
+                        annot4.Add(profile2);
                         gdtPosition.SetPrimaryDatums(new GdtAppliedDatumCollection());
                         gdtPosition.SetSecondaryDatums(new GdtAppliedDatumCollection());
                         gdtPosition.SetTertiaryDatums(new GdtAppliedDatumCollection());
@@ -1228,35 +1228,35 @@ namespace MidaVex.GenerativeToleranceSchemes
                 {
                     if (Rules.CompositeProfile)
                     {
-                        GdtCompositeSurfaceProfile on = new GdtCompositeSurfaceProfile();
-                        on.Feature = feat;
-                        on.Tolerance = Rules.SurfaceProfileLocationTolerance;
-                        on.OuterToleranceValue = Rules.SurfaceProfileLocationTolerance / 2.0;
-                        on.SetPrimaryDatums(pri);
-                        on.SetSecondaryDatums(sec);
-                        on.SetTertiaryDatums(ter);
-                        on.PrimaryInLowerTier = true;
-                        on.SecondaryInLowerTier = false;
-                        on.TertiaryInLowerTier = false;
-                        on.ToleranceLowerTier = Rules.SurfaceProfileLocationLowerTierTolerance;
-                        on.OuterToleranceValueLowerTier = on.ToleranceLowerTier / 2;
+                        GdtCompositeSurfaceProfile profile = new GdtCompositeSurfaceProfile();
+                        profile.Feature = feat;
+                        profile.Tolerance = Rules.SurfaceProfileLocationTolerance;
+                        profile.OuterToleranceValue = Rules.SurfaceProfileLocationTolerance / 2.0;
+                        profile.SetPrimaryDatums(pri);
+                        profile.SetSecondaryDatums(sec);
+                        profile.SetTertiaryDatums(ter);
+                        profile.PrimaryInLowerTier = true;
+                        profile.SecondaryInLowerTier = false;
+                        profile.TertiaryInLowerTier = false;
+                        profile.ToleranceLowerTier = Rules.SurfaceProfileLocationLowerTierTolerance;
+                        profile.OuterToleranceValueLowerTier = profile.ToleranceLowerTier / 2;
                         GdtAnnotationCollection annot3 = new GdtAnnotationCollection();
-                        annot3.Add(on);
+                        annot3.Add(profile);
                         gdtPosition.SetPrimaryDatums(new GdtAppliedDatumCollection());
                         gdtPosition.SetSecondaryDatums(new GdtAppliedDatumCollection());
                         gdtPosition.SetTertiaryDatums(new GdtAppliedDatumCollection());
                         GdtPart.ReleaseGdtObject(gdtPosition);
                         return annot3;
                     }
-                    GdtSurfaceProfile on2 = new GdtSurfaceProfile();
-                    on2.Feature = feat;
-                    on2.Tolerance = Rules.SurfaceProfileLocationTolerance;
-                    on2.OuterToleranceValue = on2.Tolerance / 2.0;
-                    on2.SetPrimaryDatums(pri);
-                    on2.SetSecondaryDatums(sec);
-                    on2.SetTertiaryDatums(ter);
+                    GdtSurfaceProfile profile2 = new GdtSurfaceProfile();
+                    profile2.Feature = feat;
+                    profile2.Tolerance = Rules.SurfaceProfileLocationTolerance;
+                    profile2.OuterToleranceValue = profile2.Tolerance / 2.0;
+                    profile2.SetPrimaryDatums(pri);
+                    profile2.SetSecondaryDatums(sec);
+                    profile2.SetTertiaryDatums(ter);
                     GdtAnnotationCollection annot4 = new GdtAnnotationCollection();
-                    annot4.Add(on2);
+                    annot4.Add(profile2);
                     gdtPosition.SetPrimaryDatums(new GdtAppliedDatumCollection());
                     gdtPosition.SetSecondaryDatums(new GdtAppliedDatumCollection());
                     gdtPosition.SetTertiaryDatums(new GdtAppliedDatumCollection());
