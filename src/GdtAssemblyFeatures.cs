@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Runtime.InteropServices;
-//----------
 using MidaVex.GdtAnalysis;
 using MidaVex.GdtAnalysisSupport;
 
@@ -11,7 +10,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 	/// <summary>
 	/// Summary description for GdtAssemblyFeatures.
 	/// </summary>
-	[Guid(("C10BCE57-AB32-499F-86DE-6194981C59AF"))]
+	[Guid("C10BCE57-AB32-499F-86DE-6194981C59AF")]
 	public class GdtAssemblyFeatures
 	{
 		#region Member Variables
@@ -131,7 +130,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 	}
 	#endregion
 	#region GdtAssemblyFeaturesCollection Class
-	[Guid(("74BBCD86-EE76-4B74-B702-251E60D19829"))]
+	[Guid("74BBCD86-EE76-4B74-B702-251E60D19829")]
 	public class GdtAssemblyFeaturesCollection : CollectionBase
 	{
 		public void Add(GdtAssemblyFeatures feat)

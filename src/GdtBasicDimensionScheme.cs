@@ -165,17 +165,14 @@ namespace MidaVex.GenerativeToleranceSchemes
 							// primary and secondary tiers is read later.
 							if (_datums.GetPrimaryDatums() != null)
 							{
-								_prims = new GdtAppliedDatumCollection();
 								_prims = _datums.GetPrimaryDatums();
 							}
 							if (_datums.GetSecondaryDatums() != null)
 							{
-								_secs = new GdtAppliedDatumCollection();
 								_secs = _datums.GetSecondaryDatums();
 							}
 							if (_datums.GetTertiaryDatums() != null)
 							{
-								_terts = new GdtAppliedDatumCollection();
 								_terts = _datums.GetTertiaryDatums();
 							}
 							PrivateCreateBasicAngleDimensions(_annotation.Feature, angularity);
@@ -536,11 +533,10 @@ namespace MidaVex.GenerativeToleranceSchemes
 				double dim = GetDimension(pfeats[first], pfeats[i], dir1);
 				if (dim > epsilon)
 				{
-					double v = GetDimension(pfeats[first], pfeats[i], dir1);
 					for (int j = i; j < pfeats.Length; j += 1)
 					{
 						double dim2 = GetDimension(pfeats[first], pfeats[j], dir1);
-						if (Math.Abs(dim2 - v) < epsilon)
+						if (Math.Abs(dim2 - dim) < epsilon)
 						{
 							GdtFeatureAttributes attr1 = new GdtFeatureAttributes(pfeats[first]);
 							GdtFeatureAttributes attr2 = new GdtFeatureAttributes(pfeats[j]);
@@ -558,8 +554,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 			if (feat is GdtSimpleCylinder || feat is GdtSimplePlane || feat is GdtSimpleClosedSlot || feat is GdtSimpleCone)
 			{
 				GdtFeatureAttributes attr = new GdtFeatureAttributes(feat);
-				GeoUnitVector tol_normal;
-				tol_normal = attr.Normal;
+				GeoUnitVector tol_normal = attr.Normal;
 				// first check if the ZoneType
 				GeoUnitVector UnitVector1 = new GeoUnitVector();
 				GeoUnitVector UnitVector2 = new GeoUnitVector();
@@ -695,9 +690,9 @@ namespace MidaVex.GenerativeToleranceSchemes
 			// The datums are applied cumulatively (primary only, plus secondary, plus tertiary)
 			// and NominalDOFs is queried each time. A direction belongs to the tier at which its
 			// flag first turns false. Only the first three flags are read.
-			bool[] allfalsedefs = new bool[] { true, true, true, true, true, true };
-			bool[] parttwodefs = new bool[] { true, true, true, true, true, true };
-			bool[] parttwodefs_2 = new bool[] { true, true, true, true, true, true };
+			bool[] primaryDofs = new bool[] { true, true, true, true, true, true };
+			bool[] primarySecondaryDofs = new bool[] { true, true, true, true, true, true };
+			bool[] allDatumsDofs = new bool[] { true, true, true, true, true, true };
 			GeoVector planzonevector = null;
 			// The controls of a previous tolerance are dropped; each is set again below only when
 			// a datum tier controls that direction.
@@ -764,33 +759,33 @@ namespace MidaVex.GenerativeToleranceSchemes
 			checkpart.SetPrimaryDatums(_datums.GetPrimaryDatums());
 			checkpart.SetSecondaryDatums(_datums.GetSecondaryDatums());
 			checkpart.SetTertiaryDatums(_datums.GetTertiaryDatums());
-			checkpart.NominalDOFs(ref parttwodefs_2[0], ref parttwodefs_2[1], ref parttwodefs_2[2],
-				ref parttwodefs_2[3], ref parttwodefs_2[4], ref parttwodefs_2[5]);
+			checkpart.NominalDOFs(ref allDatumsDofs[0], ref allDatumsDofs[1], ref allDatumsDofs[2],
+				ref allDatumsDofs[3], ref allDatumsDofs[4], ref allDatumsDofs[5]);
 			// primary and secondary
 			checkpart.SetTertiaryDatums(new GdtAppliedDatumCollection());
-			checkpart.NominalDOFs(ref parttwodefs[0], ref parttwodefs[1], ref parttwodefs[2],
-				ref parttwodefs[3], ref parttwodefs[4], ref parttwodefs[5]);
+			checkpart.NominalDOFs(ref primarySecondaryDofs[0], ref primarySecondaryDofs[1], ref primarySecondaryDofs[2],
+				ref primarySecondaryDofs[3], ref primarySecondaryDofs[4], ref primarySecondaryDofs[5]);
 			// primary only
 			checkpart.SetSecondaryDatums(new GdtAppliedDatumCollection());
-			checkpart.NominalDOFs(ref allfalsedefs[0], ref allfalsedefs[1], ref allfalsedefs[2],
-				ref allfalsedefs[3], ref allfalsedefs[4], ref allfalsedefs[5]);
+			checkpart.NominalDOFs(ref primaryDofs[0], ref primaryDofs[1], ref primaryDofs[2],
+				ref primaryDofs[3], ref primaryDofs[4], ref primaryDofs[5]);
 			// clear Datums to avoid a crash.
 			checkpart.SetPrimaryDatums(new GdtAppliedDatumCollection());
 			// we are done with the part
 			GdtPart.ReleaseGdtObject(checkpart);
 			//look at primary, check if x-axis or y-axis is defined
-			if (!allfalsedefs[0] || !allfalsedefs[1] || !allfalsedefs[2])
+			if (!primaryDofs[0] || !primaryDofs[1] || !primaryDofs[2])
 			{
 				_datumControlsLocation[0] = true;
-				if (!allfalsedefs[0])
+				if (!primaryDofs[0])
 				{
 					_xControl = _datums.GetPrimaryDatums();
 				}
-				if (!allfalsedefs[1])
+				if (!primaryDofs[1])
 				{
 					_yControl = _datums.GetPrimaryDatums();
 				}
-				if (!allfalsedefs[2])
+				if (!primaryDofs[2])
 				{
 					_zControl = _datums.GetPrimaryDatums();
 				}
@@ -798,38 +793,38 @@ namespace MidaVex.GenerativeToleranceSchemes
 			// A direction is assigned to the secondary tier only if it was free with the primary
 			// alone. Later tiers overwrite nothing already set by earlier ones, because of these
 			// conditions.
-			if ((allfalsedefs[0] && !parttwodefs[0]) ||
-				(allfalsedefs[1] && !parttwodefs[1]) ||
-				(allfalsedefs[2] && !parttwodefs[2]))
+			if ((primaryDofs[0] && !primarySecondaryDofs[0]) ||
+				(primaryDofs[1] && !primarySecondaryDofs[1]) ||
+				(primaryDofs[2] && !primarySecondaryDofs[2]))
 			{
 				_datumControlsLocation[1] = true;
-				if (allfalsedefs[0] && !parttwodefs[0])
+				if (primaryDofs[0] && !primarySecondaryDofs[0])
 				{
 					_xControl = _datums.GetSecondaryDatums();
 				}
-				if (allfalsedefs[1] && !parttwodefs[1])
+				if (primaryDofs[1] && !primarySecondaryDofs[1])
 				{
 					_yControl = _datums.GetSecondaryDatums();
 				}
-				if (allfalsedefs[2] && !parttwodefs[2])
+				if (primaryDofs[2] && !primarySecondaryDofs[2])
 				{
 					_zControl = _datums.GetSecondaryDatums();
 				}
 			}
-			if ((parttwodefs[0] && !parttwodefs_2[0]) ||
-				(parttwodefs[1] && !parttwodefs_2[1]) ||
-				(parttwodefs[2] && !parttwodefs_2[2]))
+			if ((primarySecondaryDofs[0] && !allDatumsDofs[0]) ||
+				(primarySecondaryDofs[1] && !allDatumsDofs[1]) ||
+				(primarySecondaryDofs[2] && !allDatumsDofs[2]))
 			{
 				_datumControlsLocation[2] = true;
-				if (parttwodefs[0] && !parttwodefs_2[0])
+				if (primarySecondaryDofs[0] && !allDatumsDofs[0])
 				{
 					_xControl = _datums.GetTertiaryDatums();
 				}
-				if (parttwodefs[1] && !parttwodefs_2[1])
+				if (primarySecondaryDofs[1] && !allDatumsDofs[1])
 				{
 					_yControl = _datums.GetTertiaryDatums();
 				}
-				if (parttwodefs[2] && !parttwodefs_2[2])
+				if (primarySecondaryDofs[2] && !allDatumsDofs[2])
 				{
 					_zControl = _datums.GetTertiaryDatums();
 				}
@@ -904,7 +899,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 		}
 		private GeoPoint GetFromPoint(GdtFeature feat, GeoUnitVector direction)
 		{
-			GeoPoint returnpoint = new GeoPoint();
+			GeoPoint returnpoint;
 			GdtFeatureAttributes attrs = new GdtFeatureAttributes();
 			bool b = attrs.SetAttributes(feat);
 			returnpoint = (b) ? attrs.Origin : _drfOrigin;

@@ -119,8 +119,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 				}
 				else if(_distb.GetDirectionVector()!=null)
 				{
-					GeoUnitVector glob=new GeoUnitVector();
-					glob=distb.GetDirectionVector();
+					GeoUnitVector glob=distb.GetDirectionVector();
 					_direction.IJK(glob.I,glob.J,glob.K);
 				}
 			
@@ -159,8 +158,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 						Array.Sort(cyls, myComparer);
 						for(int i=0;i<cyls.Length;i++)
 						{
-							GdtPatternDimension pd=new GdtPatternDimension();
-							pd=CreateDimension(cyls[i]);
+							GdtPatternDimension pd=CreateDimension(cyls[i]);
 							// CreateDimension returns null for null slots and for holes whose axis
 							// runs along _direction. Those holes are skipped, so Dimensions can
 							// hold fewer entries than the pattern has holes.
