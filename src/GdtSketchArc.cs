@@ -138,7 +138,7 @@ namespace MidaVex.GenerativeToleranceSchemes
                     double rotAngle = CalculateRotationAngle(_endPt);
                     GeoPoint firstPt = new GeoPoint(pointProj.X + directedLine.I * pointProjRadiusDif, pointProj.Y + directedLine.J * pointProjRadiusDif, pointProj.Z + directedLine.K * pointProjRadiusDif);
                     GeoVector f = new GeoVector(firstPt.X - directedLine.X, firstPt.Y - directedLine.Y, firstPt.Z - directedLine.Z);
-                    GeoVector lDir = new GeoVector(directedLine.I, directedLine.J, directedLine.K);;
+                    GeoVector lDir = new GeoVector(directedLine.I, directedLine.J, directedLine.K);
                     // Only hits strictly ahead of the ray origin count, which excludes the origin
                     // point itself.
                     if (f.Dot(lDir) > 0)
@@ -149,7 +149,7 @@ namespace MidaVex.GenerativeToleranceSchemes
                         // full circle (2 pi) every hit counts.
                         ctr += (pt1Angle < rotAngle || rotAngle >= 2.0 * Math.PI) ? 1 : 0;
                     }
-                    GeoPoint secondPt = new GeoPoint(pointProj.X + directedLine.I * ((-1.0) * pointProjRadiusDif), pointProj.Y + directedLine.J * ((-1.0) * pointProjRadiusDif), pointProj.Z + directedLine.K * ((-1.0) * pointProjRadiusDif));;
+                    GeoPoint secondPt = new GeoPoint(pointProj.X + directedLine.I * ((-1.0) * pointProjRadiusDif), pointProj.Y + directedLine.J * ((-1.0) * pointProjRadiusDif), pointProj.Z + directedLine.K * ((-1.0) * pointProjRadiusDif));
                     GeoVector f2 = new GeoVector(secondPt.X - directedLine.X, secondPt.Y - directedLine.Y, secondPt.Z - directedLine.Z);
                     lDir = new GeoVector(directedLine.I, directedLine.J, directedLine.K);
                     if (f2.Dot(lDir) > 0)
@@ -169,7 +169,7 @@ namespace MidaVex.GenerativeToleranceSchemes
         /// </summary>
         private double CalculateRotationAngle(GeoPoint pt)
         {
-            if (_startPt.Distance(EndPt) < 0.00001) //circle
+            if (_startPt.Distance(EndPt) < GdtSketchToleranceSchemes.Epsilon) //circle
                 return 2.0 * Math.PI;
             GeoUnitVector norm = new GeoUnitVector(Arc.I, Arc.J, Arc.K);
             GeoUnitVector startLn = new GeoUnitVector(new GeoPoint(Arc.X, Arc.Y, Arc.Z), _startPt);
@@ -226,7 +226,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 
             // A revolved fillet needs at most a quarter turn and a centre off the axis. A centre
             // on the axis is handled as a sphere, whatever the sweep.
-            if (CalculateRotationAngle(_endPt) <= ((Math.PI / 2.0)) && distance >= .00001) //create a simple fillet feature
+            if (CalculateRotationAngle(_endPt) <= ((Math.PI / 2.0)) && distance >= GdtSketchToleranceSchemes.Epsilon) //create a simple fillet feature
             {
                 GdtFillet feature = new GdtFillet();
 
@@ -242,7 +242,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 
                 Feature = feature;
             }
-            else if (distance < .00001) //create a simple sphere feature.
+            else if (distance < GdtSketchToleranceSchemes.Epsilon) //create a simple sphere feature.
             {
                 GdtSphere feature = new GdtSphere();
                 feature.Name = Id.ToString();

@@ -84,7 +84,7 @@ namespace MidaVex.GenerativeToleranceSchemes
         {
             // The centre must lie on the axis within 1e-5; revolving then sweeps a sphere of the
             // same radius.
-            if (revolveAxis.Line.Distance(new GeoPoint(Circle.X, Circle.Y, Circle.Z)) < 0.00001) //create simple sphere
+            if (revolveAxis.Line.Distance(new GeoPoint(Circle.X, Circle.Y, Circle.Z)) < GdtSketchToleranceSchemes.Epsilon) //create simple sphere
             {
                 GdtSphere feature = new GdtSphere();
                 GeoSphere sph = new GeoSphere();

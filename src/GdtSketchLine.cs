@@ -120,7 +120,7 @@ namespace MidaVex.GenerativeToleranceSchemes
             // The absolute cosine between the line and the axis selects the result: near 0 gives a
             // plane, near 1 a cylinder, anything else a cone.
             double dp = Math.Abs(new GeoUnitVector(revolveAxis.Line.I, revolveAxis.Line.J, revolveAxis.Line.K).Dot(new GeoUnitVector(Line.I, Line.J, Line.K)));
-            if (dp < .00001)//plane argument
+            if (dp < GdtSketchToleranceSchemes.Epsilon)//plane argument
             {
                 int inCtr = 0;
                 GeoLine directedLine = new GeoLine();
@@ -160,7 +160,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 
                 this.Feature = feature;
             }
-            else if (1 - dp < .00001)//cylinder argument
+            else if (1 - dp < GdtSketchToleranceSchemes.Epsilon)//cylinder argument
             {
                 int inCtr = 0;
                 GeoLine directedLine = new GeoLine();

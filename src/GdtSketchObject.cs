@@ -31,7 +31,7 @@ namespace MidaVex.GenerativeToleranceSchemes
         /// produces none.
         /// </summary>
         internal abstract GdtFeature CreateRevolveFeature(GdtSketchLine revolveAxis, GeoUnitVector plnnormal,
-                bool isOuterloop, List<GdtSketchObject> loop);
+                bool isOuterLoop, List<GdtSketchObject> loop);
 
         #endregion
         #region -properties-

@@ -172,14 +172,14 @@ namespace MidaVex.GenerativeToleranceSchemes
         /// </summary>
         public GdtSketchObject GetSketchObject(GdtFeature feat, GdtSketchObject start)
         {
-            GdtSketchObject soret = null;
+            GdtSketchObject result = null;
             if(feat != null)
             {
                 // The sketch plane is checked first, so start has no effect when feat is the plane
                 // feature.
                 if(feat.Equals(_sketchPlane.Feature))
                 {
-                    soret = _sketchPlane;
+                    result = _sketchPlane;
                 }
                 else
                 {
@@ -192,7 +192,7 @@ namespace MidaVex.GenerativeToleranceSchemes
                             {
                                 if(bfound)
                                 {
-                                    soret = sketchObject;
+                                    result = sketchObject;
                                     break;
                                 }
                                 else
@@ -201,12 +201,12 @@ namespace MidaVex.GenerativeToleranceSchemes
                                 }
                             }
                         }
-                        if(soret != null)
+                        if(result != null)
                             break;
                     }
                 }
             }
-            return soret;
+            return result;
         }
         #endregion
 
@@ -231,20 +231,20 @@ namespace MidaVex.GenerativeToleranceSchemes
         private void FeatureRecognitionExtrude(GdtAnalysisSupport.GdtPart part)
         {
             // get the plane for this sketch
-            GeoPlane plan = FindSketchPlane();
+            GeoPlane plane = FindSketchPlane();
             // The plane is stored even when it is invalid, so SketchPlane reflects the last fit.
-            _sketchPlane.Plane = plan;
-            if(plan.IsValid)
+            _sketchPlane.Plane = plane;
+            if(plane.IsValid)
             {
-                GdtPlane gdtPlan = new GdtPlane();
-                gdtPlan.Name = "SketchPlane";
-                gdtPlan.SetNomPlane(plan);
+                GdtPlane gdtPlane = new GdtPlane();
+                gdtPlane.Name = "SketchPlane";
+                gdtPlane.SetNomPlane(plane);
                 // The plane feature is added before the loop features, so it comes first in
                 // part.Features.
-                part.Features.Add(gdtPlan);
-                _sketchPlane.Feature = gdtPlan;
+                part.Features.Add(gdtPlane);
+                _sketchPlane.Feature = gdtPlane;
 
-                GeoUnitVector plnnormal = new GeoUnitVector(plan.I, plan.J, plan.K);
+                GeoUnitVector plnnormal = new GeoUnitVector(plane.I, plane.J, plane.K);
 
                 //then go through each loop and create features
                 for(int i = 0; i < _sketchLoops.Count; i++)
@@ -257,7 +257,7 @@ namespace MidaVex.GenerativeToleranceSchemes
         /// <summary>
         /// Create features from the elements of the loop, except the revolve axis, and append them to the part
         /// </summary>
-        private void CreateRevolveFeatures(GdtAnalysisSupport.GdtPart part, GeoUnitVector plnnormal, bool isOuterloop, List<GdtSketchObject> loop)
+        private void CreateRevolveFeatures(GdtAnalysisSupport.GdtPart part, GeoUnitVector plnnormal, bool isOuterLoop, List<GdtSketchObject> loop)
         {
             ConcatenateSimilar(loop);
             foreach(GdtSketchObject so in loop)
@@ -268,7 +268,7 @@ namespace MidaVex.GenerativeToleranceSchemes
                 {
                     continue;
                 }
-                GdtFeature feature = so.CreateRevolveFeature(_revolveAxis, plnnormal, isOuterloop, loop);
+                GdtFeature feature = so.CreateRevolveFeature(_revolveAxis, plnnormal, isOuterLoop, loop);
                 if(feature != null)
                 {
                     part.Features.Add(feature);
@@ -281,13 +281,13 @@ namespace MidaVex.GenerativeToleranceSchemes
         private void FeatureRecognitionRevolve(GdtAnalysisSupport.GdtPart part)
         {
             // get the plane for this sketch
-            GeoPlane plan = FindSketchPlane();
-            _sketchPlane.Plane = plan;
+            GeoPlane plane = FindSketchPlane();
+            _sketchPlane.Plane = plane;
             // Nothing is created without a valid plane and a valid revolve axis. Unlike the
             // extrude path, no plane feature is added to the part.
-            if(plan.IsValid && _revolveAxis != null && _revolveAxis.Line.IsValid)
+            if(plane.IsValid && _revolveAxis != null && _revolveAxis.Line.IsValid)
             {
-                GeoUnitVector plnnormal = new GeoUnitVector(plan.I, plan.J, plan.K);
+                GeoUnitVector plnnormal = new GeoUnitVector(plane.I, plane.J, plane.K);
 
                 //then go through each loop and create features
                 for(int i = 0; i < _sketchLoops.Count; i++)
@@ -297,14 +297,14 @@ namespace MidaVex.GenerativeToleranceSchemes
             }
         }
 
-        private void CreateExtrudeFeatures(GdtAnalysisSupport.GdtPart part, GeoUnitVector plnnormal, bool isOuterloop, List<GdtSketchObject> loop)
+        private void CreateExtrudeFeatures(GdtAnalysisSupport.GdtPart part, GeoUnitVector plnnormal, bool isOuterLoop, List<GdtSketchObject> loop)
         {
             // Merging runs before slot detection so that a slot side split into collinear pieces
             // still counts as four elements.
             ConcatenateSimilar(loop);
 
             GdtFeature feature;
-            if(!isOuterloop) //inner
+            if(!isOuterLoop) //inner
             {
                 // An inner loop recognized as a slot becomes one feature and skips the per-element
                 // features. An inner loop that is not a slot falls through to them.
@@ -319,7 +319,7 @@ namespace MidaVex.GenerativeToleranceSchemes
             }
             foreach(GdtSketchObject so in loop)
             {
-                feature = so.CreateExtrudeFeature(plnnormal, isOuterloop, loop);
+                feature = so.CreateExtrudeFeature(plnnormal, isOuterLoop, loop);
                 if(feature != null)
                 {
                     part.Features.Add(feature);
