@@ -296,7 +296,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 
 					//	Find primary datum VF
 					for (int i = 0; (priVF == null) && (i < _spv.SortedFeatures.Count); i++)
-						if (_spv.SortedFeatures[i].Feature.Equals((pri[0].Datum as GdtAnnotation).Feature))
+						if (_spv.SortedFeatures[i].Feature.Equals(pri[0].Datum.Feature))
 							priVF = _spv.SortedFeatures[i];
 
 					// The primary datum feature must have X, Y and Z all marked controlled while

@@ -435,7 +435,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 		/// <summary>
 		/// Gathers the datum features of all three datum levels into one list and checks them
 		/// against the sub-features of feat. A null collection, an entry with no datum, or a datum
-		/// whose feature is not a GdtFeature adds nothing to the list.
+		/// with no feature adds nothing to the list.
 		/// </summary>
 		private bool ValidateCompoundSubs(GdtFeature feat, GdtAppliedDatumCollection pri, GdtAppliedDatumCollection sec, GdtAppliedDatumCollection ter)
 		{
@@ -446,7 +446,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 
 			for (int i = 0; (pri != null) && (i < pri.Count); i++)
 			{
-				primary = (pri[i].Datum != null) ? pri[i].Datum.Feature as GdtFeature : null;
+				primary = (pri[i].Datum != null) ? pri[i].Datum.Feature : null;
 
 				if (primary != null)
 				{
@@ -455,7 +455,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 			}
 			for (int j = 0; (sec != null) && (j < sec.Count); j++)
 			{
-				secondary = (sec[j].Datum != null) ? sec[j].Datum.Feature as GdtFeature : null;
+				secondary = (sec[j].Datum != null) ? sec[j].Datum.Feature : null;
 
 				if (secondary != null)
 				{
@@ -464,7 +464,7 @@ namespace MidaVex.GenerativeToleranceSchemes
 			}
 			for (int k = 0; (ter != null) && (k < ter.Count); k++)
 			{
-				tertiary = (ter[k].Datum != null) ? ter[k].Datum.Feature as GdtFeature : null;
+				tertiary = (ter[k].Datum != null) ? ter[k].Datum.Feature : null;
 
 				if (tertiary != null)
 				{
